@@ -1,0 +1,22 @@
+using UI = UnityEngine;
+using UnityScript.Lang;
+
+[System.Serializable]
+public class COD_ExitGame : UI.MonoBehaviour {
+	private UI.TextMesh text;
+	public bool exitApp;
+
+	public virtual void  Start (){
+		UI.Color tint = transform.renderer.material.color;
+		// Makes the dialog backdrop slightly see-through.
+		tint.a = 0.9f;
+		transform.renderer.material.color = tint;
+		text = (this.transform.FindChild("ExitText").GetComponent(typeof(UI.TextMesh)) as UI.TextMesh);
+		if(exitApp)
+			text.text = "Are you sure you want to exit?";
+		else
+			text.text = "Quit level and return to main menu?";
+		// The dialog hides itself after setup and waits to be shown.
+		this.gameObject.SetActive(false);
+	}
+}

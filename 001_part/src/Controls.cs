@@ -1,0 +1,343 @@
+using UnityEngine;
+using System;
+using Boo.Lang.Runtime;
+using System.Collections;
+using System.Collections.Generic;
+using UnityScript.Lang;
+
+[Serializable]
+public class Controls : MonoBehaviour
+{
+    public InstructionsPage[] pages;
+
+    public int currentPage;
+    public COD_UIMgr uiMgr;
+    private int dropDown;
+    public Transform dropDownBG;
+    public Transform firstButton;
+    public Transform page;
+
+    public Transform indicator1;
+    public Transform indicator2;
+
+    public Controls() {
+    }
+
+    /// <summary>
+    /// The screen's own renderer is left at 0.7 alpha. Only the current page's button stays
+    /// visible, and no button takes clicks until the list opens.
+    /// </summary>
+    public virtual void Start() {
+        float alpha = (float)0.7;
+        Color col = renderer.material.color;
+        col.a = alpha;
+        renderer.material.color = col;
+        currentPage = 0;
+        int i = 0;
+        for (int _i = pages.Length; i < _i; i++) {
+            (pages[i].button.collider as Collider).enabled = false;
+            if (i != currentPage) {
+                float num = 0;
+                Color col2 = (  pages[i].button.renderer as Renderer ).material.color;
+                col2.a = num;
+                (  pages[i].button.renderer as Renderer ).material.color = col2;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Puts the screen back to page 0 with the list closed, with no animation. This assumes pages
+    /// holds at least one entry.
+    /// </summary>
+    public virtual void Setup() {
+        currentPage = 0;
+        dropDown = 0;
+        int i = 0;
+        for (int _i = pages.Length; i < _i; i++) {
+            (pages[i].button.collider as Collider).enabled = false;
+            if (i != currentPage) {
+                float num = 0;
+                Color col = (  pages[i].button.renderer as Renderer ).material.color;
+                col.a = num;
+                (  pages[i].button.renderer as Renderer ).material.color = col;
+            }
+        }
+        float alpha = (float)1;
+        Color col2 = (  pages[currentPage].button.renderer as Renderer ).material.color;
+        col2.a = alpha;
+        (  pages[currentPage].button.renderer as Renderer ).material.color = col2;
+        (dropDownBG.collider as Collider).enabled = true;
+        int num2 = 10;
+        Vector3 vector = dropDownBG.localPosition;
+        vector.y = num2;
+        dropDownBG.localPosition = vector;
+        // Rest height of firstButton is 10 + 0.6 * (page - 1) + 1.6 * page, e.g. page 0 gives 9.4,
+        // page 1 gives 11.6, page 2 gives 13.8. Back, Next and the closing animation use the same
+        // formula and must stay in step with it.
+        float num3 = (float)10 + (float)20 * (float)(0.03 * (currentPage - 1)) + (float)20 * (float)(0.08 * currentPage);
+        Vector3 vector2 = firstButton.localPosition;
+        vector2.y = num3;
+        firstButton.localPosition = vector2;
+        indicator1.localPosition = new Vector3((float)(-6),(float)8, indicator1.localPosition.z );
+        indicator2.localPosition = new Vector3((float)6, (float)8, indicator2.localPosition.z);
+        int num7 = 0;
+        Vector3 vector3 = indicator1.localEulerAngles;
+        vector3.z = num7;
+        indicator1.localEulerAngles = vector3;
+        int num8 = 0;
+        Vector3 vector4 = indicator2.localEulerAngles;
+        vector4.z = num8;
+        indicator2.localEulerAngles = vector4;
+        // Setup snaps the page strip into place. Only later page changes slide through Update.
+        float num9 = (float)currentPage * (Utilities.widthP * (float)-100);
+        Vector3 vector5 = page.localPosition;
+        vector5.x = num9;
+        page.localPosition = vector5;
+    }
+
+    public virtual void Back() {
+        // Stepping is blocked while the drop-down is in any state but closed, and at the first
+        // page.
+        if (dropDown == 0 && currentPage > 0) {
+            currentPage--;
+            float num = (float)10 + (float)20 * (float)(0.03 * (currentPage - 1)) + (float)20 * (float)(0.08 * currentPage);
+            Vector3 vector = firstButton.localPosition;
+            vector.y = num;
+            firstButton.localPosition = vector;
+            float alpha = (float)1;
+            Color col = (  pages[currentPage].button.renderer as Renderer ).material.color;
+            col.a = alpha;
+            (  pages[currentPage].button.renderer as Renderer ).material.color = col;
+            int i = 0;
+            for (int _i = pages.Length; i < _i; i++) {
+                if (i == currentPage) {
+                    continue;
+                }
+                float num2 = 0;
+                Color col2 = (  pages[i].button.renderer as Renderer ).material.color;
+                col2.a = num2;
+                (  pages[i].button.renderer as Renderer ).material.color = col2;
+            }
+        }
+    }
+
+    public virtual void Next() {
+        // Stops at the last page. With an empty pages array the check fails, so nothing runs.
+        if (dropDown == 0 && currentPage < pages.Length - 1) {
+            currentPage++;
+            float num = (float)10 + (float)20 * (float)(0.03 * (currentPage - 1)) + (float)20 * (float)(0.08 * currentPage);
+            Vector3 vector = firstButton.localPosition;
+            vector.y = num;
+            firstButton.localPosition = vector;
+            float alpha = (float)1;
+            Color col = (  pages[currentPage].button.renderer as Renderer ).material.color;
+            col.a = alpha;
+            (  pages[currentPage].button.renderer as Renderer ).material.color = col;
+            int i = 0;
+            for (int _i = pages.Length; i < _i; i++) {
+                if (i == currentPage) {
+                    continue;
+                }
+                float num2 = 0;
+                Color col2 = (  pages[i].button.renderer as Renderer ).material.color;
+                col2.a = num2;
+                (  pages[i].button.renderer as Renderer ).material.color = col2;
+            }
+        }
+    }
+
+    public virtual void ChangePage(int targ) {
+        // Jumping is allowed only while the list is opening or open (state 1 or 2), never while
+        // closed or already closing.
+        if (dropDown != 0 && dropDown != 3) {
+            currentPage = targ;
+            int i = 0;
+            for (int _i = pages.Length; i < _i; i++) {
+                (pages[i].button.collider as Collider).enabled = false;
+            }
+            (dropDownBG.collider as Collider).enabled = true;
+            StartCoroutine((IEnumerator)DropDown(false));
+        }
+    }
+
+    public virtual void Update() {
+        // Speed is four times the remaining distance, at least 50, then doubled. A 200-unit gap
+        // moves at 1600 units/s and slows near the end, while the floor makes sure it still
+        // arrives.
+        float num = Mathf.Abs(page.localPosition.x - (float)currentPage * (Utilities.widthP * (float)-100)) * (float)4;
+        num = Mathf.Clamp(num,(float)50, float.PositiveInfinity);
+        // The page target is currentPage * widthP * -100, so each page sits one scaled width to
+        // the left of the previous one.
+        float x = Mathf.MoveTowards(page.localPosition.x, (float)currentPage * (Utilities.widthP * (float)-100),num * 2 * Utilities.deltaTime);
+        Vector3 vector = page.localPosition;
+        vector.x = x;
+        page.localPosition = vector;
+    }
+
+    public virtual void Close() {
+        // Hands this object back to the UI manager to return to the previous menu.
+        uiMgr.Back(gameObject);
+    }
+
+    /// <summary>
+    /// Animates the drop-down. dropDown is 0 when closed, 1 while opening, 2 when open and 3 while
+    /// closing. Each loop also stops as soon as dropDown leaves its own state, so a close started
+    /// mid-opening takes over. The "if (dropDown == ...)" checks keep an interrupted run from
+    /// overwriting the newer state.
+    /// </summary>
+    public virtual IEnumerator DropDown(bool open) {
+        Vector3 sPos = default(Vector3);
+        Vector3 kPos = default(Vector3);
+        Vector3 sPos2 = default(Vector3);
+        Vector3 kPos2 = default(Vector3);
+        Vector3 sPos3 = default(Vector3);
+        Vector3 kPos3 = default(Vector3);
+        Vector3 sPos4 = default(Vector3);
+        Vector3 kPos4 = default(Vector3);
+        if (open) {
+            List<Renderer> fadeIn = new List<Renderer>();
+            int i = 0;
+            for (int _i = pages.Length; i < _i; i++) {
+                if (i != currentPage) {
+                    fadeIn.Add((pages[i].button.renderer as Renderer));
+                }
+            }
+            dropDown = 1;
+            (dropDownBG.collider as Collider).enabled = false;
+            float frac = (float)0;
+            float progress = (float)0;
+            sPos = dropDownBG.localPosition;
+            kPos = new Vector3(sPos.x,(float)-3,sPos.z);
+            sPos2 = firstButton.localPosition;
+            // 9.4 equals the firstButton rest height for page 0, so opening moves the list so that
+            // the first page's slot sits where the selected button stays.
+            kPos2 = new Vector3(sPos2.x,(float)9.4,sPos2.z);
+            sPos3 = indicator1.localPosition;
+            // The target y is 8.7 - 2.2 * currentPage, e.g. page 1 gives 6.5, page 2 gives 4.3.
+            // This lines the arrows up with the current page's button.
+            kPos3 = new Vector3(sPos3.x+pages[currentPage].indicatorOffset, (float)8.7 - (float)20 * (float)(0.03 * currentPage) - (float)20*(float)(0.08 * currentPage), sPos3.z);
+            sPos4 = indicator2.localPosition;
+            kPos4 = new Vector3(sPos4.x - pages[currentPage].indicatorOffset, (float)8.7 - (float)20 * (float)(0.03 * currentPage) - (float)20 * (float)(0.08 * currentPage), sPos4.z);
+            // frac is worked out before progress grows, so the first frame draws the start pose.
+            // The last pass runs with frac >= 1, so every part ends on its target over about 0.3
+            // s.
+            while (!(frac >= (float)1 || dropDown != 1)) {
+                frac = progress / 0.3f;
+                dropDownBG.localPosition = Vector3.Lerp(sPos,kPos,frac);
+                firstButton.localPosition = Vector3.Lerp(sPos2,kPos2,frac);
+                indicator1.localPosition = Vector3.Lerp(sPos3,kPos3,frac);
+                indicator2.localPosition = Vector3.Lerp(sPos4,kPos4,frac);
+                // LerpAngle takes the shortest way round, so 0 to 270 turns indicator2 by -90
+                // degrees, mirroring indicator1's +90.
+                float num = Mathf.LerpAngle((float)0,(float)90,frac);
+                Vector3 vector = indicator1.localEulerAngles;
+                vector.z = num;
+                indicator1.localEulerAngles = vector;
+                float num2 = Mathf.LerpAngle((float)0,(float)270,frac);
+                Vector3 vector2 = indicator2.localEulerAngles;
+                vector2.z = num2;
+                indicator2.localEulerAngles = vector2;
+                progress += Utilities.deltaTime;
+                yield return (object)null;
+            }
+            // Button colliders switch on only once the slide has finished. If the opening was
+            // interrupted they stay off.
+            if (dropDown == 1) {
+                frac = (float)0;
+                progress = (float)0;
+                int j = 0;
+                for (int _j = pages.Length; j < _j; j++) {
+                    (pages[j].button.collider as Collider).enabled = true;
+                }
+            }
+            while (!(frac >= (float)1 || dropDown != 1)) {
+                frac = progress / 0.3f;
+                IEnumerator enumerator = UnityRuntimeServices.GetEnumerator((object)fadeIn);
+                while (enumerator.MoveNext()) {
+                    object a = enumerator.Current;
+                    Renderer r = (  ((a is Renderer) ? ((object)a) : RuntimeServices.Coerce(a,typeof(Renderer))) as Renderer);
+                    float num3 = frac;
+                    Color col = r.material.color;
+                    col.a = num3;
+                    r.material.color = col;
+                    UnityRuntimeServices.Update(enumerator,(object)r);
+                }
+                progress += Utilities.deltaTime;
+                yield return (object)null;
+            }
+            if (dropDown == 1) {
+                dropDown = 2;
+            }
+        } else {
+            List<Renderer> fadeOut = new List<Renderer>();
+            int k = 0;
+            for (int _k = pages.Length; k < _k; k++) {
+                if (k != currentPage) {
+                    fadeOut.Add((pages[k].button.renderer as Renderer));
+                }
+            }
+            // Setting 3 right away ends any opening loop still running.
+            dropDown = 3;
+            float num4 = (float)1;
+            // The chosen page's button is shown at full alpha at once, while the others fade from
+            // 1 to 0.
+            Color col2 = (  pages[currentPage].button.renderer as Renderer ).material.color;
+            col2.a = num4;
+            (  pages[currentPage].button.renderer as Renderer ).material.color = col2;
+            float frac2 = (float)0;
+            float progress2 = (float)0;
+            while (!(frac2 >= (float)1 || dropDown != 3)) {
+                frac2 = progress2 / 0.3f;
+                IEnumerator enumerator2 = UnityRuntimeServices.GetEnumerator((object)fadeOut);
+                while (enumerator2.MoveNext()) {
+                    object b = enumerator2.Current;
+                    Renderer r2 = (  ((b is Renderer) ? ((object)b) : RuntimeServices.Coerce(b,typeof(Renderer))) as Renderer);
+                    float num5 = (float)1 - frac2;
+                    Color col3 = r2.material.color;
+                    col3.a = num5;
+                    r2.material.color = col3;
+                    UnityRuntimeServices.Update(enumerator2,(object)r2);
+                }
+                progress2 += Utilities.deltaTime;
+                yield return (object)null;
+            }
+            if (dropDown == 3) {
+                frac2 = (float)0;
+                progress2 = (float)0;
+                sPos = dropDownBG.localPosition;
+                // These are the same rest values Setup uses, so a closed list always ends in the
+                // same layout as after Setup.
+                kPos = new Vector3(sPos.x,(float)10,sPos.z);
+                sPos2 = firstButton.localPosition;
+                kPos2 = new Vector3(sPos2.x,(float)10 + (float)20 * (float)(0.03 * (currentPage - 1)) + (float)20 * (float)(0.08 * currentPage),sPos2.z);
+                sPos3 = indicator1.localPosition;
+                kPos3 = new Vector3(-6,(float)8,sPos3.z);
+                sPos4 = indicator2.localPosition;
+                kPos4 = new Vector3((float)6,(float)8,sPos4.z);
+            }
+            while (!(frac2 >= (float)1 || dropDown != 3)) {
+                frac2 = progress2 / 0.3f;
+                dropDownBG.localPosition = Vector3.Lerp(sPos,kPos,frac2);
+                firstButton.localPosition = Vector3.Lerp(sPos2,kPos2,frac2);
+                indicator1.localPosition = Vector3.Lerp(sPos3,kPos3,frac2);
+                indicator2.localPosition = Vector3.Lerp(sPos4,kPos4,frac2);
+                float num6 = Mathf.LerpAngle((float)90,(float)0,frac2);
+                Vector3 vector4 = indicator1.localEulerAngles;
+                vector4.z = num6;
+                indicator1.localEulerAngles = vector4;
+                float num7 = Mathf.LerpAngle((float)270,(float)0,frac2);
+                Vector3 vector5 = indicator2.localEulerAngles;
+                vector5.z = num7;
+                indicator2.localEulerAngles = vector5;
+                progress2 += Utilities.deltaTime;
+                yield return (object)null;
+            }
+            if (dropDown == 3) {
+                dropDown = 0;
+            }
+        }
+    }
+
+    public virtual void Main() {
+    }
+}

@@ -1,0 +1,46 @@
+using UI = UnityEngine;
+using System.Collections;
+
+[System.Serializable]
+public class VolumeSlider : UI.MonoBehaviour {
+	
+	public VolumeControl volControl;
+	
+	private bool down;
+	private COD_InputManager iMgr;
+	private float frac;
+	
+	public virtual void  Start (){
+		iMgr = ((COD_InputManager) (object) UI.Object.FindObjectOfType(typeof(COD_InputManager)));
+	}
+	
+	public virtual void  Interact (){
+		print("Down");
+		down = true;
+		StartCoroutine(Slide());
+	}
+	
+	public virtual void  Up (){
+		down = false;
+	}
+	
+	public virtual System.Collections.IEnumerator Slide (){
+		while (down) {
+			UI.Vector3 sliderPos = transform.localPosition;
+			// Subtracts input motion each frame, so drag direction is reversed relative to it.
+			sliderPos.x = transform.localPosition.x - iMgr.nDP.x;
+			transform.localPosition = sliderPos;
+			sliderPos = transform.localPosition;
+			// Clamping keeps the fraction between 0 and 1.
+			sliderPos.x = UI.Mathf.Clamp(transform.localPosition.x, 0, volControl.maxWorld);
+			transform.localPosition = sliderPos;
+			frac = transform.localPosition.x / volControl.maxWorld;
+			volControl.SetVolume(frac);
+			yield return null;
+		}
+		print("End");
+		// The final position is saved once on release, not every frame.
+		frac = transform.localPosition.x / volControl.maxWorld;
+		volControl.SaveVolume(frac);
+	}
+}
