@@ -111,10 +111,10 @@ public class LSButton : MonoBehaviour {
 			
 			// z of -10 keeps the digit in front of the button face.
 			prefabLabel.transform.localPosition = new Vector3(prefabLabel.transform.localPosition.x, prefabLabel.transform.localPosition.y, -10);
-			prefabLabel.pivot = UIPanel.Pivot.Center;
-			prefabLabel.anchor = UIPanel.Anchor.Center;
+			prefabLabel.pivot = UIPanel.Pivot.Centre;
+			prefabLabel.anchor = UIPanel.Anchor.Centre;
 			prefabLabel.offset = new Vector2(0, 3.4f);
-			prefabLabel.offsetY = UIPanel.Units.World;
+			prefabLabel.offsetY = UIPanel.Units.Pixels;
 			prefabLabel.height = 34.5f;
 			prefabLabel.width = 34.5f * numRat[a];
 			prefabLabel.atlas = true;
@@ -135,9 +135,9 @@ public class LSButton : MonoBehaviour {
 			// The two digits are pivoted right and left of the same centre so they meet in the
 			// middle; they are drawn smaller (30) than a single digit (34.5).
 			prefabLabel.pivot = UIPanel.Pivot.Right;
-			prefabLabel.anchor = UIPanel.Anchor.Center;
+			prefabLabel.anchor = UIPanel.Anchor.Centre;
 			prefabLabel.offset = new Vector2(0, 3.4f);
-			prefabLabel.offsetY = UIPanel.Units.World;
+			prefabLabel.offsetY = UIPanel.Units.Pixels;
 			prefabLabel.height = 30;
 			prefabLabel.width = 30 * numRat[a];
 			prefabLabel.atlas = true;
@@ -149,9 +149,9 @@ public class LSButton : MonoBehaviour {
 			
 			prefabLabel2.transform.localPosition = new Vector3(prefabLabel2.transform.localPosition.x, prefabLabel2.transform.localPosition.y, -10);
 			prefabLabel2.pivot = UIPanel.Pivot.Left;
-			prefabLabel2.anchor = UIPanel.Anchor.Center;
+			prefabLabel2.anchor = UIPanel.Anchor.Centre;
 			prefabLabel2.offset = new Vector2(0, 3.4f);
-			prefabLabel2.offsetY = UIPanel.Units.World;
+			prefabLabel2.offsetY = UIPanel.Units.Pixels;
 			prefabLabel2.height = 30;
 			prefabLabel2.width = 30 * numRat[b];
 			prefabLabel2.atlas = true;
