@@ -248,10 +248,14 @@ namespace UnityEngine
 			if (position.HasValue) copy.transform.position = position.Value;
 			if (rotation.HasValue) copy.transform.rotation = rotation.Value;
 			copy.name = source.name + "(Clone)";
+			// The copies keep the originals' creation order, and wake in it.
+			List<Component> sources = new List<Component>();
+			foreach (object k in map.Keys) if (k is Component sc && !(sc is Transform)) sources.Add(sc);
+			sources.Sort((a, b) => a.order.CompareTo(b.order));
+			foreach (Component sc in sources) ((Component)map[sc]).order = nextOrder++;
 			if (!loading)
-				foreach (Transform t in copy.transform.AllBelow())
-					foreach (Component c in t.gameObject.components.ToArray())
-						if (c is MonoBehaviour b && t.gameObject.activeInHierarchy) Wake(b);
+				foreach (Component sc in sources)
+					if (map[sc] is MonoBehaviour b && b.gameObject.activeInHierarchy) Wake(b);
 			return original is Component oc ? (Object)map[oc] : copy;
 		}
 

@@ -78,7 +78,11 @@ namespace UnityEngine
 				return Physics.WorldBox(transform, local.center, local.size);
 			}
 		}
-		internal virtual Bounds LocalBounds() { return new Bounds(Vector3.zero, Vector3.zero); }
+		internal virtual Bounds LocalBounds()
+		{
+			TextMesh tm = GetComponent<TextMesh>();
+			return tm != null ? tm.LocalBounds() : new Bounds(Vector3.zero, Vector3.zero);
+		}
 	}
 	public class MeshRenderer : Renderer { }
 
@@ -139,28 +143,42 @@ namespace UnityEngine
 		public bool flipped;
 	}
 
-	/// <summary>A font with fixed metrics: every printable ASCII glyph is 0.6 of the size wide and one size high.</summary>
+	/// <summary>
+	/// A dynamic font with fixed metrics: every printable ASCII glyph is 0.6 of the size wide and one size high,
+	/// its top 0.8 of the size above the baseline. Requested glyphs (character and size) fill a square grid of
+	/// cells in the texture in request order; when they outgrow it the grid doubles its side, every glyph's uv
+	/// moves, and textureRebuildCallback is called.
+	/// </summary>
 	public sealed class Font : Object
 	{
 		public Material material = new Material(Shader.Find("Font"));
 		public Action textureRebuildCallback;
 		public int fontSize = 16;
-		readonly HashSet<int> requested = new HashSet<int>();
+		readonly List<int> glyphs = new List<int>();
+		int side = 8;
 
 		public void RequestCharactersInTexture(string characters) { RequestCharactersInTexture(characters, 0); }
 		public void RequestCharactersInTexture(string characters, int size)
 		{
-			if (requested.Add(size == 0 ? fontSize : size) && requested.Count > 1 && textureRebuildCallback != null) textureRebuildCallback();
+			int s = size == 0 ? fontSize : size;
+			bool rebuilt = false;
+			foreach (char ch in characters)
+			{
+				if (ch < 32 || ch > 126 || glyphs.Contains(s * 128 + ch)) continue;
+				glyphs.Add(s * 128 + ch);
+				for (; glyphs.Count > side * side; side *= 2) rebuilt = true;
+			}
+			if (rebuilt && textureRebuildCallback != null) textureRebuildCallback();
 		}
 		public bool GetCharacterInfo(char ch, out CharacterInfo info) { return GetCharacterInfo(ch, out info, 0); }
 		public bool GetCharacterInfo(char ch, out CharacterInfo info, int size)
 		{
 			info = new CharacterInfo();
 			int s = size == 0 ? fontSize : size;
-			if (ch < 32 || ch > 126 || !requested.Contains(s)) return false;
-			int cell = ch - 32;
+			int cell = glyphs.IndexOf(s * 128 + ch);
+			if (cell < 0) return false;
 			info.index = ch; info.size = s;
-			info.uv = new Rect((cell % 16) / 16f, 1 - (cell / 16 + 1) / 6f, 1 / 16f, 1 / 6f);
+			info.uv = new Rect((cell % side) / (float)side, 1 - (cell / side + 1) / (float)side, 1f / side, 1f / side);
 			info.vert = new Rect(0, 0.8f * s, 0.6f * s, -s);
 			info.width = 0.6f * s;
 			return true;
@@ -170,7 +188,7 @@ namespace UnityEngine
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 	public enum TextAlignment { Left, Center, Right }
 
-	/// <summary>3D text: its renderer's bounds grow with the text (0.1 of characterSize per glyph size unit).</summary>
+	/// <summary>3D text: its renderer's bounds grow with the text (a glyph 0.6 by 1 of characterSize * fontSize / 10), placed by the anchor.</summary>
 	public class TextMesh : Component
 	{
 		public string text = "";
@@ -188,6 +206,12 @@ namespace UnityEngine
 			foreach (string l in lines) longest = Math.Max(longest, l.Length);
 			float unit = characterSize * (fontSize == 0 ? 13 : fontSize) / 10f;
 			return new Vector2(0.6f * unit * longest, unit * lines.Length);
+		}
+		internal Bounds LocalBounds()
+		{
+			Vector2 s = Size();
+			int a = (int)anchor;
+			return new Bounds(new Vector3((1 - a % 3) * s.x / 2, (a / 3 - 1) * s.y / 2, 0), new Vector3(s.x, s.y, 0));
 		}
 	}
 	internal class TextMeshRenderer { }
@@ -233,12 +257,13 @@ namespace UnityEngine
 
 	public sealed class GUILayer : Behaviour
 	{
-		/// <summary>The topmost (highest z) enabled GUI element of an active object under the point.</summary>
+		/// <summary>The topmost (highest z) enabled GUI element under the point, of the layers this camera sees, but Ignore Raycast.</summary>
 		public GUIElement HitTest(Vector3 screenPosition)
 		{
 			GUIElement best = null;
 			foreach (GUIElement e in (GUIElement[])FindObjectsOfType(typeof(GUIElement)))
-				if (e.HitTest(screenPosition) && (best == null || e.transform.position.z > best.transform.position.z)) best = e;
+				if (e.gameObject.layer != 2 && (GetComponent<Camera>() == null || (camera.cullingMask & (1 << e.gameObject.layer)) != 0)
+					&& e.HitTest(screenPosition) && (best == null || e.transform.position.z > best.transform.position.z)) best = e;
 			return best;
 		}
 	}
