@@ -17,8 +17,8 @@ public class UIMask : UIPanel {
 			screenPixels.y = p.y;
 			// z is the bottom edge and w the right edge, in screen pixels measured from the
 			// top-left corner.
-			screenPixels.z = p.y - height;
-			screenPixels.w = p.x + width;
+			screenPixels.z = p.y - finalHeight;
+			screenPixels.w = p.x + finalWidth;
 			transform.hasChanged = false;
 			foreach (Transform t in masked){
 				if (t.renderer.material.HasProperty("_Coords")){

@@ -65,9 +65,11 @@ namespace UnityEngine
 		}
 		public Transform FindChild(string path) { return Find(path); }
 
-		public Vector3 localPosition { get { return localPos; } set { localPos = value; hasChanged = true; } }
-		public Quaternion localRotation { get { return localRot; } set { localRot = value; hasChanged = true; } }
-		public Vector3 localScale { get { return localScl; } set { localScl = value; hasChanged = true; } }
+		public Vector3 localPosition { get { return localPos; } set { localPos = value; Changed(); } }
+		public Quaternion localRotation { get { return localRot; } set { localRot = value; Changed(); } }
+		public Vector3 localScale { get { return localScl; } set { localScl = value; Changed(); } }
+		/// <summary>A move of the transform moves its children too.</summary>
+		void Changed() { hasChanged = true; foreach (Transform c in children) c.Changed(); }
 		public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		public Vector3 position
