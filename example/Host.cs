@@ -11,7 +11,7 @@ using UnityEngine;
 /// </summary>
 public static class Host
 {
-	/// <summary>Launches the game as the player would: a fresh world, the saves in prefsFile (null: memory only).</summary>
+	/// <summary>Launches the game as the player would: a fresh world, the levels in levelsDir (null: the shipped ones), the saves in prefsFile (null: memory only).</summary>
 	public static void Launch(string levelsDir, string prefsFile)
 	{
 		Engine.Reset();
@@ -21,7 +21,7 @@ public static class Host
 		Utilities.physicsModifier = 0;
 		COD_MenuInput.totalDelta = 0;
 		PlayerPrefs.Open(prefsFile);
-		Scenes.levelsDir = levelsDir;
+		Scenes.levelsDir = levelsDir ?? System.IO.Path.Combine(AppContext.BaseDirectory, "levels");
 		Engine.sceneBuilder = Scenes.Build;
 		Engine.Start(0);
 		Engine.Frame();

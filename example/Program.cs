@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.IO;
 using UnityEngine;
 
 /// <summary>
@@ -11,7 +10,7 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
-		string levels = Path.Combine(AppContext.BaseDirectory, "levels");
+		string levels = null;
 		string prefs = "playerprefs.txt";
 		for (int i = 0; i + 1 < args.Length; i++)
 		{

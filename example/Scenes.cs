@@ -9,5 +9,6 @@ public static partial class Scenes
 	public static void Build(int index)
 	{
 		if (index == 0) { Menu(); return; }
+		if (IsLevel(index)) { Level(index); return; }
 	}
 }

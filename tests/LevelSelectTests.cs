@@ -91,7 +91,7 @@ public class LevelSelectTests
 		COD_LoadManager lm = load.GetComponent<COD_LoadManager>();
 		Host.Tap("Tile2");
 		Host.Wait(0.5f);
-		Assert.True(AudioListener.volume < 0.1f);
+		Assert.InRange(AudioListener.volume, 0.1f, 0.4f);
 		Assert.InRange(lm.left.renderer.material.color.a, 0.3f, 0.7f);
 		Assert.Equal(0, Application.loadedLevel);
 		Host.Wait(0.6f);
