@@ -1,5 +1,5 @@
 // Stand-in for Unity's engine (not Unity's code): plain physics on axis-aligned boxes.
-// Casts, overlaps, rigidbody motion (gravity, forces, drag, push-out) and trigger messages.
+// Casts, overlaps, rigidbody motion (gravity, forces, drag, push-out, friction on what it rests on) and trigger messages.
 using System;
 using System.Collections.Generic;
 
@@ -37,7 +37,13 @@ namespace UnityEngine
 	{
 		public Vector3 center;
 		public float radius = 0.5f;
-		internal override Bounds WorldBounds() { return Physics.WorldBox(transform, center, new Vector3(2 * radius, 2 * radius, 2 * radius)); }
+		/// <summary>A sphere's box does not grow as it turns: the scaled radius round its centre.</summary>
+		internal override Bounds WorldBounds()
+		{
+			Vector3 s = transform.lossyScale;
+			float r = 2 * radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
+			return new Bounds(transform.TransformPoint(center), new Vector3(r, r, r));
+		}
 	}
 
 	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
@@ -224,18 +230,23 @@ namespace UnityEngine
 				r.angularVelocity = r.freezeRotation ? Vector3.zero : w;
 				r.transform.position += v * dt;
 				if (w.z != 0) r.transform.rotation = Quaternion.AngleAxis(w.z * dt * Mathf.Rad2Deg, new Vector3(0, 0, 1)) * r.transform.rotation;
-				PushOut(r, all);
+				PushOut(r, all, dt);
 			}
 			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+			List<Bounds> boxes = all.ConvertAll(c => c.bounds);
+			List<Rigidbody> bodies = all.ConvertAll(c => c.attachedRigidbody);
 			for (int i = 0; i < all.Count; i++)
-				for (int j = i + 1; j < all.Count; j++)
+			{
+				if (!all[i].isTrigger) continue;
+				for (int j = 0; j < all.Count; j++)
 				{
-					Collider a = all[i], b = all[j];
-					if (!(a.isTrigger || b.isTrigger)) continue;
-					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+					if (j == i || (all[j].isTrigger && j < i)) continue;
+					Rigidbody ra = bodies[i], rb = bodies[j];
 					if ((ra == null && rb == null) || (ra != null && ra == rb)) continue;
-					if (Overlap(a.bounds, b.bounds)) now.Add(a.order < b.order ? (a, b) : (b, a));
+					Collider a = all[i], b = all[j];
+					if (Overlap(boxes[i], boxes[j])) now.Add(a.order < b.order ? (a, b) : (b, a));
 				}
+			}
 			foreach (var p in now) Trigger(p, touching.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter");
 			foreach (var p in touching)
 				if (!now.Contains(p) && p.Item1.Live && p.Item2.Live) Trigger(p, "OnTriggerExit");
@@ -255,8 +266,11 @@ namespace UnityEngine
 			if (r != null && r.gameObject != to.gameObject) Messages.Send(r.gameObject, message, other, true, SendMessageOptions.DontRequireReceiver);
 		}
 
-		static void PushOut(Rigidbody r, List<Collider> all)
+		/// <summary>Pushes the body out along the shallower axis; resting on top of something, the default
+		/// friction (0.6) slows its slide along it.</summary>
+		static void PushOut(Rigidbody r, List<Collider> all, float dt)
 		{
+			bool resting = false;
 			foreach (Collider own in r.GetComponentsInChildren<Collider>())
 			{
 				if (own.isTrigger || !own.Live || own.attachedRigidbody != r) continue;
@@ -273,6 +287,7 @@ namespace UnityEngine
 						float dy = up < down ? up : -down;
 						r.transform.position += new Vector3(0, dy, 0);
 						if (v.y * dy < 0) v.y = 0;
+						resting |= dy > 0;
 					}
 					else
 					{
@@ -283,6 +298,7 @@ namespace UnityEngine
 					r.velocity = v;
 				}
 			}
+			if (resting) r.velocity = new Vector3(Mathf.MoveTowards(r.velocity.x, 0, 0.6f * -gravity.y * dt), r.velocity.y, r.velocity.z);
 		}
 	}
 
