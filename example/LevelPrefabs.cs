@@ -99,7 +99,7 @@ public static partial class Scenes
 
 		Transform inventory = Kit.Make("Inventory", t, new Vector3(0, -1.5f, 0)).transform;
 		// Item1..Item5 hold blocks, bridges, katapults, balls, ladders (COD_InvButtonMgr); each slot's
-		// item prefab (COD_SpawnItem.object) and cost are the items' part, set with the items.
+		// item prefab (COD_SpawnItem.object) and cost are in ItemPrefabs.cs.
 		string[] items = { "Block", "Bridge", "Katapult", "Ball", "Ladder" };
 		for (int i = 0; i < 5; i++)
 		{
@@ -107,17 +107,54 @@ public static partial class Scenes
 			UIText q = Text<UIText>("Quantity", slot.transform, new Vector3(1.5f, 1.5f, -0.1f), font, 0.8f, 2);
 			UIText c = Text<UIText>("Cost", slot.transform, new Vector3(-2, -1, -0.1f), font, 0.8f, 3);
 			string name = items[i];
-			Kit.Add<COD_SpawnItem>(slot, s => { s.itemName = name; s.qDisp = q; s.cDisp = c; });
+			Kit.Add<COD_SpawnItem>(slot, s => { s.itemName = name; s.qDisp = q; s.cDisp = c; s.@object = ItemPrefab(name); s.cost = ItemCost(name); });
 			Kit.Add<COD_ButtonStats>(slot, s => s.width = 5);
 		}
 		inventory.gameObject.AddComponent<COD_InvButtonMgr>();
 
+		// The pause menu: Resume, Controls, Exit and the volume bar, whose knob slides along a track from the
+		// bar's left end. The bar's VolumeControl is added after COD_Options, so its Start (which measures
+		// the bar a frame later) waits for the panel's first opening instead of being cut off when it hides.
 		GameObject options = Plate("Options", t, new Vector3(0, 11.25f, -2), 20, 14);
-		Kit.Add<COD_Button_Resume>(Plate("Resume", options.transform, new Vector3(0, 3, -0.1f), 8, 2, "UI"), null);
-		Kit.Add<COD_Button_Controls>(Plate("Controls", options.transform, new Vector3(0, 0, -0.1f), 8, 2, "UI"), null);
-		Kit.Add<COD_Button_ExitGame>(Plate("Exit", options.transform, new Vector3(0, -3, -0.1f), 8, 2, "UI"), null);
+		Kit.Add<COD_Button_Resume>(Plate("MenuResume", options.transform, new Vector3(0, 4.5f, -0.1f), 8, 2, "UI"), null);
+		Kit.Add<COD_Button_Controls>(Plate("MenuControls", options.transform, new Vector3(0, 1.5f, -0.1f), 8, 2, "UI"), null);
+		Kit.Add<COD_Button_ExitGame>(Plate("MenuExit", options.transform, new Vector3(0, -1.5f, -0.1f), 8, 2, "UI"), null);
+		GameObject volBar = Plate("VolumeBar", options.transform, new Vector3(0, -4.5f, -0.1f), 12, 0.5f, collider: false);
+		GameObject knob = Plate("VolumeKnob", Kit.Make("VolumeTrack", options.transform, new Vector3(-6, -4.5f, -0.2f)).transform, Vector3.zero, 1, 1.5f, "UI");
 		options.AddComponent<COD_Options>();
-		Kit.Make("Controls", t, new Vector3(0, 11.25f, -2.5f));
+		Kit.Add<VolumeSlider>(knob, k => k.volControl = Kit.Add<VolumeControl>(volBar, v => v.pointer = knob.transform));
+		// The level's music: the MusicManager the volume bar finds and sets.
+		Kit.Make("Music", t, Vector3.zero, typeof(AudioSource), typeof(MusicManager));
+
+		// The controls screen: the pages side by side one UICamera width apart (widthP * 100: the level's
+		// UICamera is screen-sized), a list of their buttons under firstButton 2.2 apart that drops down
+		// when its header (dropDownBG) is tapped, the two arrows, and Prev, Next and Close.
+		GameObject controlsObj = Plate("Controls", t, new Vector3(0, 11.25f, -2.5f), 40, 22.5f);
+		Transform ct = controlsObj.transform, strip = Kit.Make("Pages", ct, new Vector3(0, 0, -0.1f)).transform;
+		GameObject list = Plate("PageList", ct, new Vector3(0, 10, -0.2f), 14, 2.4f, "UI");
+		Plate("PageListBg", list.transform, new Vector3(0, 6, 0.05f), 14, 15.2f, collider: false);
+		Transform first = Kit.Make("PageButtons", ct, new Vector3(0, 9.4f, -0.3f)).transform;
+		string[,] pages = { { "Walking", "Kat walks by herself: she climbs steps, leaps gaps and turns at walls. Tap her to turn her." }, { "Building", "Tap Build to pause and place items from the inventory; Resume to play on." }, { "Camera", "Drag to look around; E and R zoom in and out." } };
+		InstructionsPage[] instructions = new InstructionsPage[pages.GetLength(0)];
+		for (int i = 0; i < instructions.Length; i++)
+		{
+			GameObject page = Plate(pages[i, 0] + "Page", strip, new Vector3(i * Screen.width, -2, 0), 30, 12, collider: false);
+			Kit.Add<TextMesh>(Kit.Make("Text", page.transform, new Vector3(0, 0, -0.1f), typeof(MeshRenderer)), m => { m.text = pages[i, 1]; m.anchor = TextAnchor.MiddleCenter; });
+			GameObject button = Plate(pages[i, 0], first, new Vector3(0, -2.2f * i, 0), 12, 2, "UI");
+			int n = i;
+			Kit.Add<IntMessenger>(button, m => { m.target = ct; m.message = "ChangePage"; m.val = n; });
+			instructions[i] = new InstructionsPage { button = button.transform, page = page.transform };
+		}
+		Kit.Add<BoolMessenger>(list, m => { m.target = ct; m.message = "DropDown"; m.val = true; });
+		Kit.Add<SimpleMessenger>(Plate("PrevPage", ct, new Vector3(-15, -9.5f, -0.2f), 5, 2, "UI"), m => { m.target = ct; m.message = "Back"; });
+		Kit.Add<SimpleMessenger>(Plate("NextPage", ct, new Vector3(15, -9.5f, -0.2f), 5, 2, "UI"), m => { m.target = ct; m.message = "Next"; });
+		Kit.Add<SimpleMessenger>(Plate("CloseControls", ct, new Vector3(16, 9.5f, -0.2f), 5, 2, "UI"), m => { m.target = ct; m.message = "Close"; });
+		Transform arrow1 = Plate("Arrow1", ct, new Vector3(-6, 8, -0.4f), 1, 1, collider: false).transform;
+		Transform arrow2 = Plate("Arrow2", ct, new Vector3(6, 8, -0.4f), 1, 1, collider: false).transform;
+		Controls controls = Kit.Add<Controls>(controlsObj, c =>
+		{
+			c.pages = instructions; c.dropDownBG = list.transform; c.firstButton = first; c.page = strip; c.indicator1 = arrow1; c.indicator2 = arrow2;
+		});
 
 		GameObject exit = Plate("ExitDialog", t, new Vector3(0, 11.25f, -3), 20, 8);
 		Kit.Add<TextMesh>(Kit.Make("ExitText", exit.transform, new Vector3(0, 2, -0.1f), typeof(MeshRenderer)), m => m.anchor = TextAnchor.MiddleCenter);
@@ -130,8 +167,22 @@ public static partial class Scenes
 		Kit.Add<COD_RestartButton>(Plate("RestartConfirm", restart.transform, new Vector3(-4, -2, -0.1f), 6, 2, "UI"), null);
 		Kit.Add<SimpleMessenger>(Plate("RestartCancel", restart.transform, new Vector3(4, -2, -0.1f), 6, 2, "UI"), m => { m.target = t; m.message = "HideRestart"; });
 
-		GameObject end = Kit.Make("EndScreen", t, new Vector3(0, 11.25f, -3));
-		end.SetActive(false);
+		// The end screen: its texts and stars (COD_FadeScore, grown from nothing) and buttons first, so their
+		// Starts run before COD_EndScreen's hides them and the screen.
+		GameObject end = Plate("EndScreen", t, new Vector3(0, 11.25f, -3), 24, 18);
+		string[] lines = { "BaseScore", "Deductions", "Bonuses", "FinalScore" };
+		UIText[] texts = lines.Select((n, i) => Text<UIText>(n, end.transform, new Vector3(-8, 7 - 2 * i, -0.1f), font, 1, 16)).ToArray();
+		foreach (UIText x in texts) x.gameObject.AddComponent<COD_FadeScore>();
+		Transform[] stars = Enumerable.Range(0, 4).Select(i => Plate("Star" + (i + 1), end.transform, new Vector3(-4.5f + 3 * i, -2, -0.1f), 2, 2, collider: false).transform).ToArray();
+		foreach (Transform s in stars) Kit.Add<COD_FadeScore>(s.gameObject, f => f.hasAlpha = true);
+		Kit.Add<COD_QuitButton>(Plate("QuitLevel", end.transform, new Vector3(-7, -6.5f, -0.1f), 6, 2, "UI"), null);
+		Kit.Add<COD_RestartButton>(Plate("RestartLevel", end.transform, new Vector3(0, -6.5f, -0.1f), 6, 2, "UI"), null);
+		Kit.Add<COD_NextLevel>(Plate("NextLevel", end.transform, new Vector3(7, -6.5f, -0.1f), 6, 2, "UI"), null);
+		Kit.Add<COD_EndScreen>(end, e =>
+		{
+			e.baseScore = texts[0]; e.deductions = texts[1]; e.bonuses = texts[2]; e.finalScore = texts[3];
+			e.star1 = stars[0]; e.star2 = stars[1]; e.star3 = stars[2]; e.star4 = stars[3];
+		});
 
 		// The prompt's buttons go through the manager: Yes opens the controls (hiding the prompt), No hides it.
 		GameObject tut = Plate("TutorialPrompt", t, new Vector3(0, 11.25f, -3.5f), 20, 8);
@@ -151,6 +202,7 @@ public static partial class Scenes
 			m.tutPrompt = tut.transform;
 			m.overlayPrefab = Engine.MakePrefab(overlay);
 		});
+		controls.uiMgr = ui.GetComponent<COD_UIMgr>();
 		return Engine.MakePrefab(ui);
 	}
 }

@@ -82,7 +82,8 @@ public static partial class Scenes
 		Kit.Add<COD_InputManager>(input, m =>
 		{
 			m.uiMask = 1 << UILayer;
-			m.gameMask = (1 << WorldLayer) | (1 << WaterLayer) | (1 << BGLayer);
+			// A block placed in mid-air sits on the falling layer (COD_Blocks) until it lands: still movable.
+			m.gameMask = (1 << WorldLayer) | (1 << WaterLayer) | (1 << BGLayer) | (1 << FallingLayer);
 		});
 
 		GameObject cam = Kit.Make("GameCamera", null, new Vector3(0, 0, -10), typeof(Camera), typeof(COD_CameraControl));
@@ -137,9 +138,9 @@ public static partial class Scenes
 						flip.layer = MarkerLayer;
 						flip.collider.isTrigger = true;
 						break;
-					// b p d m M w s z q u l ~: the mechanisms (buttons, plates, doors, platforms, warps, score
-					// boosters, lightning, the white queen, suction zones, ladders, water) are built here later.
-					default: break;
+					case 'l': PPLadder(interactive, file, col, row); break;
+					// b p d m M w s z q u ~: the mechanisms (MechanismScene.cs).
+					default: Mechanism(ch, col, row, file, interactive, terrain, font); break;
 				}
 			}
 		}
@@ -171,6 +172,33 @@ public static partial class Scenes
 		Type type = kind == "Plain" ? typeof(COD_EndLevel) : typeof(COD_EndLevel).Assembly.GetType(kind);
 		COD_EndLevel script = (COD_EndLevel)end.AddComponent(type);
 		script.flare = Kit.Make("Flare", end.transform, Vector3.zero, typeof(ParticleSystem)).particleSystem;
+		// Children in the end's own units (it is 2 by 3): the glow behind it that pulses; the Kat is led
+		// onto its bottom-left cell. The computer's screen and sparks; the abduction's two beams over the
+		// Kat and the flash that hides her; idle frames for the ship and the final scene's figure.
+		script.bg = Kit.Quad("Glow", end.transform, new Vector3(0, 0, 0.1f), 1.5f, 1.2f, collider: false).transform;
+		Vector3 kat = Cell(col, row);
+		Texture2D[] idle = Enumerable.Range(0, 4).Select(i => new Texture2D(64, 64) { name = kind + i }).ToArray();
+		if (script is Computer c)
+		{
+			c.katPos = kat;
+			c.screen = Kit.Quad("Screen", end.transform, new Vector3(0, 0.15f, -0.1f), 0.6f, 0.25f, collider: false).transform;
+			c.particles = Kit.Make("Sparks", end.transform, new Vector3(0, 0.15f, -0.2f), typeof(ParticleSystem)).particleSystem;
+		}
+		if (script is Abduction a)
+		{
+			a.katPos = kat;
+			a.idleFrames = idle;
+			a.beamMat = Kit.Art("Beam");
+			a.beam = Kit.Quad("Beam", end.transform, new Vector3(0, 0, -0.1f), 1, 1, collider: false).transform;
+			a.beam2 = Kit.Quad("Beam2", end.transform, new Vector3(0, 0, -0.2f), 0.6f, 1, collider: false).transform;
+			a.fader = Kit.Quad("Flash", end.transform, new Vector3(0, 0, -0.3f), 2, 1.5f, collider: false).transform;
+			a.fader.renderer.sharedMaterial.color = new Color(1, 1, 1, 0);
+		}
+		if (script is FinalEnd f)
+		{
+			f.katPos = kat;
+			f.idleFrames = idle;
+		}
 	}
 
 	/// <summary>Leo's pages, in front of the level UI: his face, the monitor and speech box, the typed text, Next, Back and Skip.</summary>

@@ -10,5 +10,6 @@ public static partial class Scenes
 	{
 		if (index == 0) { Menu(); return; }
 		if (IsLevel(index)) { Level(index); return; }
+		if (IsLevel(index - 1)) { EndScene(); return; }
 	}
 }

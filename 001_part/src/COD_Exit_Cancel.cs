@@ -8,11 +8,11 @@ public class COD_Exit_Cancel : MonoBehaviour {
 	}
 	
 	public virtual void  Interact (){
-		// Hides the dialog first; the flag is cleared only if a manager was found.
-		transform.parent.gameObject.SetActive(false);
+		// In a level the manager's HideExit hides the dialog and undoes the menu's pause.
 		if(pScr != null){
-			pScr.exitMenu = false;
+			pScr.HideExit();
 		}
+		transform.parent.gameObject.SetActive(false);
 		
 	}
 }

@@ -8,10 +8,10 @@ public class COD_Exit_Confirm : MonoBehaviour {
 	}
 	
 	public virtual void  Interact (){
-		// When not exiting the app, the dialog's parent receives Quit, ignored if no receiver
+		// When not exiting the app, the dialog's parent receives QuitGame, ignored if no receiver
 		// exists.
 		if(!pScr.exitApp){
-			pScr.transform.parent.SendMessage("Quit", SendMessageOptions.DontRequireReceiver);
+			pScr.transform.parent.SendMessage("QuitGame", SendMessageOptions.DontRequireReceiver);
 		}
 		else {
 			Application.Quit();

@@ -35,6 +35,7 @@ public class COD_Ladder : MonoBehaviour
 		if(preplaced==false)
 		{
 		labels=transform.FindChild("Labels");
+		placementScr=(COD_ItemPlacement)transform.GetComponent(typeof(COD_ItemPlacement));
 		// Pushes every vertex of the main mesh +1 on z.
 		Mesh mesh = ((MeshFilter)transform.GetComponent(typeof(MeshFilter))).mesh;
 		Vector3[] vertices = mesh.vertices;

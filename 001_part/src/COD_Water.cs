@@ -5,7 +5,7 @@ public class COD_Water : MonoBehaviour
 {
 	public void OnTriggerEnter( Collider @object ) 
 	{
-		if( @object.transform.tag == "Player") @object.SendMessage("EnterWater");
+		if( @object.transform.tag == "Player") @object.SendMessage("EnterWater", SendMessageOptions.DontRequireReceiver);
 	}
 	
 	/// <summary>
@@ -14,11 +14,11 @@ public class COD_Water : MonoBehaviour
 	/// </summary>
 	public void OnTriggerStay( Collider @object ) 
 	{
-		if( @object.transform.tag == "Player" ) @object.SendMessage("EnterWater");
+		if( @object.transform.tag == "Player" ) @object.SendMessage("EnterWater", SendMessageOptions.DontRequireReceiver);
 	}
 	
 	public void OnTriggerExit( Collider @object ) 
 	{
-		if( @object.transform.tag == "Player" ) @object.SendMessage("ExitWater");
+		if( @object.transform.tag == "Player" ) @object.SendMessage("ExitWater", SendMessageOptions.DontRequireReceiver);
 	}
 }
