@@ -10,11 +10,7 @@ public class EndTests
 	/// <summary>Tiny levels 1..n in a fresh folder: the Kat walks left three cells into the end (0.6 s).</summary>
 	static string Levels(params string[] ends)
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "endtests-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
-		for (int i = 0; i < ends.Length; i++)
-			File.WriteAllText(Path.Combine(dir, (i + 1) + ".txt"), "optimalTime=4\nbaseScore=1000\ndir=-1\nend=" + ends[i] + "\ngrid\n........\n........\n........\nX....K..\n########\n");
-		return dir;
+		return TestLevels.Folder(ends.Select(e => "optimalTime=4\nbaseScore=1000\ndir=-1\nend=" + e + "\ngrid\n........\n........\n........\nX....K..\n########\n").ToArray());
 	}
 
 	/// <summary>Level 1 of the folder (its intro skipped) played until the end screen has shown everything.</summary>

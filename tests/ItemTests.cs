@@ -13,17 +13,8 @@ public class ItemTests
 	/// <summary>Writes the grid as level 1 with the items granted, loads it and starts it (the tutorial already offered).</summary>
 	static void Level(string items, params string[] grid)
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "items-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
-		File.WriteAllLines(Path.Combine(dir, "1.txt"), new[] { "items=" + items, "grid" }.Concat(grid));
-		Host.Launch(dir, null);
-		PlayerPrefs.SetInt("TutorialOffered", 1);
-		Application.LoadLevel(1);
-		Engine.Seconds(2.5f);
-		Host.Tap("Start");
-		Engine.Seconds(1.2f);
+		kat = TestLevels.Start(TestLevels.Folder(string.Join("\n", new[] { "items=" + items, "grid" }.Concat(grid)) + "\n"));
 		ui = GameObject.FindWithTag("LevelUI").GetComponent<COD_UIMgr>();
-		kat = ui.katScr;
 	}
 
 	static T Find<T>() where T : Component { return (T)UnityEngine.Object.FindObjectOfType(typeof(T)); }

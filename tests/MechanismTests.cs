@@ -11,17 +11,7 @@ public class MechanismTests
 
 	static COD_KatMovement Play(int dir, params string[] grid)
 	{
-		string folder = Path.Combine(Path.GetTempPath(), "mech-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(folder);
-		File.WriteAllText(Path.Combine(folder, "1.txt"), "optimalTime=20\nbaseScore=1000\ndir=" + dir + "\ngrid\n" + string.Join("\n", grid) + "\n");
-		Host.Launch(folder, null);
-		PlayerPrefs.SetInt("TutorialOffered", 1);
-		Application.LoadLevel(1);
-		Engine.Frame();
-		Engine.Seconds(2.5f);
-		Host.Tap("Start");
-		Engine.Seconds(1.2f);
-		return Find<COD_KatMovement>();
+		return TestLevels.Start(TestLevels.Folder("optimalTime=20\nbaseScore=1000\ndir=" + dir + "\ngrid\n" + string.Join("\n", grid) + "\n"));
 	}
 
 	static T Find<T>() where T : Component { return (T)UnityEngine.Object.FindObjectOfType(typeof(T)); }

@@ -9,17 +9,7 @@ public class PauseTests
 	/// <summary>A walled room with the Kat on its floor, started with Start; no intro.</summary>
 	static COD_KatMovement Started()
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "pause-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
-		File.WriteAllText(Path.Combine(dir, "1.txt"), "grid\n#..................#\n#..................#\n#..................#\n#....K.............#\n####################\n");
-		Host.Launch(dir, null);
-		PlayerPrefs.SetInt("TutorialOffered", 1);
-		Application.LoadLevel(1);
-		Engine.Frame();
-		Engine.Seconds(2.5f);
-		Host.Tap("Start");
-		Engine.Seconds(1.2f);
-		return (COD_KatMovement)UnityEngine.Object.FindObjectOfType(typeof(COD_KatMovement));
+		return TestLevels.Start(TestLevels.Folder("grid\n#..................#\n#..................#\n#..................#\n#....K.............#\n####################\n"));
 	}
 
 	static bool Active(string path) { return GameObject.Find("LevelUI").transform.Find(path).gameObject.activeSelf; }
