@@ -18,7 +18,7 @@ public static partial class Scenes
 	static readonly string[] itemSlots = { "Block", "Bridge", "Katapult", "Ball", "Ladder" };
 
 	/// <summary>What an item's cells are probed against while it moves (a cell is free where BG or Water is hit).</summary>
-	static readonly int placeMask = (1 << WorldLayer) | (1 << WaterLayer) | (1 << BGLayer) | (1 << TargetLayer) | (1 << FallingLayer);
+	static readonly int placeMask = (1 << WorldLayer) | (1 << WaterLayer) | (1 << BGLayer) | (1 << TargetLayer) | (1 << FallingLayer) | (1 << KatLayer);
 
 	/// <summary>An item's price in its slot (COD_SpawnItem.cost).</summary>
 	public static int ItemCost(string name)
@@ -120,7 +120,7 @@ public static partial class Scenes
 		target.layer = TargetLayer;
 		Box(target, new Vector3(0.5f, 0.5f, 0), new Vector3(2, 2, 1)).enabled = false;
 		Label("Delete", go.transform.Find("Labels"), 0).AddComponent<COD_DeleteItem>();
-		Kit.Add<COD_Blocks>(go, b => { b.layerMask = (1 << WorldLayer) | (1 << RideLayer) | (1 << TravelLayer); b.katMask = 1 << WorldLayer; b.target = target.transform; });
+		Kit.Add<COD_Blocks>(go, b => { b.layerMask = (1 << WorldLayer) | (1 << RideLayer) | (1 << TravelLayer); b.katMask = 1 << KatLayer; b.target = target.transform; });
 		return Engine.MakePrefab(go);
 	}
 

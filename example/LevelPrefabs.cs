@@ -16,6 +16,7 @@ public static partial class Scenes
 	{
 		GameObject kat = Kit.Make("Kat", null, Vector3.zero, typeof(MeshFilter), typeof(MeshRenderer));
 		kat.tag = "Player";
+		kat.layer = KatLayer;
 		Material mat = Kit.Art("Kat");
 		kat.renderer.sharedMaterial = mat;
 		Mesh body = Body("KatBody", 2), ball = Body("KatBall", 1);

@@ -16,7 +16,7 @@ public static partial class Scenes
 {
 	/// <summary>Layers: the world (terrain, Kat, items, bounds), flip markers (no footing, no landing), water,
 	/// the level UI, the level's background (BG: no footing, no landing).</summary>
-	public const int WorldLayer = 0, MarkerLayer = 2, WaterLayer = 4, UILayer = 8, BGLayer = 9;
+	public const int WorldLayer = 0, MarkerLayer = 2, WaterLayer = 4, UILayer = 8, BGLayer = 9, KatLayer = 10;
 
 	/// <summary>A level file: key=value lines (intro= once a page), then `grid` and the rows, the top row first.</summary>
 	public class LevelFile
@@ -83,7 +83,7 @@ public static partial class Scenes
 		{
 			m.uiMask = 1 << UILayer;
 			// A block placed in mid-air sits on the falling layer (COD_Blocks) until it lands: still movable.
-			m.gameMask = (1 << WorldLayer) | (1 << WaterLayer) | (1 << BGLayer) | (1 << FallingLayer);
+			m.gameMask = (1 << WorldLayer) | (1 << WaterLayer) | (1 << BGLayer) | (1 << FallingLayer) | (1 << KatLayer);
 		});
 
 		GameObject cam = Kit.Make("GameCamera", null, new Vector3(0, 0, -10), typeof(Camera), typeof(COD_CameraControl));

@@ -86,10 +86,7 @@ public static partial class Scenes
 				{
 					x.autoEnable = auto;
 					x.endPoint = at;
-					// Its Kat probes (katMask) are left blind: the Kat shares the world layer with a platform at
-					// rest (layer 0), and CheckKat, probing the platform's own row, would then always find itself
-					// and never let it rest boardable at an end.
-					x.katMask = 0;
+					x.katMask = 1 << KatLayer;
 					x.layerMask = (1 << WorldLayer) | (1 << WaterLayer) | (1 << RideLayer) | (1 << TravelLayer);
 					x.recoverMask = (1 << WorldLayer) | (1 << RideLayer) | (1 << TravelLayer);
 					x.enabledMatH = Kit.Art("PlatformOnH"); x.disabledMatH = Kit.Art("PlatformOffH");
@@ -122,7 +119,7 @@ public static partial class Scenes
 					x.autoActivate = auto;
 					x.exitDir = CellAt(file, col + 2, row) == '#' ? -1 : CellAt(file, col - 1, row) == '#' ? 1 : 0;
 					x.colour = new Color(0.5f, 0.8f, 1, 1);
-					x.katLayer = 1 << WorldLayer;
+					x.katLayer = 1 << KatLayer;
 					x.glass = glass.transform;
 					x.flash = Kit.Make("Flash", w.transform, new Vector3(0, 0, -0.3f), typeof(ParticleSystem)).particleSystem;
 				});
