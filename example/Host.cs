@@ -108,6 +108,7 @@ public static class Host
 	{
 		if (v is UnityEngine.Object o) return o ? o.name : "null";
 		if (v is Array a) return "[" + a.Length + "]";
+		if (v is LayerMask m) return m.value.ToString();
 		return Convert.ToString(v, CultureInfo.InvariantCulture) ?? "null";
 	}
 }
