@@ -17,16 +17,12 @@ namespace UnityEngine
 		public Camera camera { get { return gameObject.GetComponent<Camera>(); } }
 		public GUITexture guiTexture { get { return gameObject.GetComponent<GUITexture>(); } }
 		public ParticleSystem particleSystem { get { return gameObject.GetComponent<ParticleSystem>(); } }
-		public AudioSource audio { get { return gameObject.GetComponent<AudioSource>(); } }
 
-		public bool CompareTag(string t) { return gameObject.tag == t; }
 		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return gameObject.GetComponent<T>(); }
 		public Component GetComponent(string type) { return gameObject.GetComponent(type); }
 		public Component[] GetComponents(Type type) { return gameObject.GetComponents(type); }
 		public T[] GetComponents<T>() where T : Component { return gameObject.GetComponents<T>(); }
-		public Component GetComponentInChildren(Type type) { return gameObject.GetComponentInChildren(type); }
-		public T GetComponentInChildren<T>() where T : Component { return gameObject.GetComponentInChildren<T>(); }
 		public Component[] GetComponentsInChildren(Type type) { return gameObject.GetComponentsInChildren(type); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return gameObject.GetComponentsInChildren(type, includeInactive); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return gameObject.GetComponentsInChildren<T>(); }
@@ -55,7 +51,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool awoken, started;
-		public bool useGUILayout = true;
 
 		public static void print(object message) { Debug.Log(message); }
 

@@ -50,13 +50,6 @@ namespace UnityEngine
 			return go;
 		}
 
-		public static GameObject[] Roots()
-		{
-			List<GameObject> l = new List<GameObject>();
-			foreach (GameObject go in objects) if (go.transform.parent == null) l.Add(go);
-			return l.ToArray();
-		}
-
 		internal static void Register(GameObject go) { go.order = nextOrder++; objects.Add(go); }
 
 		internal static void Added(Component c)

@@ -66,12 +66,7 @@ namespace UnityEngine
 			selfActive = value;
 			Engine.ActiveChanged(this, was);
 		}
-		public void SetActiveRecursively(bool value)
-		{
-			foreach (Transform t in transform.AllBelow()) t.gameObject.SetActive(value);
-		}
 
-		public bool CompareTag(string t) { return tag == t; }
 
 		public Component GetComponent(Type type)
 		{
@@ -86,12 +81,6 @@ namespace UnityEngine
 		}
 		public Component[] GetComponents(Type type) { return Typed(type, Collect(type, false, true)); }
 		public T[] GetComponents<T>() where T : Component { return (T[])GetComponents(typeof(T)); }
-		public Component GetComponentInChildren(Type type)
-		{
-			List<Component> l = Collect(type, true, false);
-			return l.Count > 0 ? l[0] : null;
-		}
-		public T GetComponentInChildren<T>() where T : Component { return (T)GetComponentInChildren(typeof(T)); }
 		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return Typed(type, Collect(type, true, includeInactive)); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return (T[])GetComponentsInChildren(typeof(T), false); }

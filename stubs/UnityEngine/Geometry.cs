@@ -89,12 +89,6 @@ namespace UnityEngine
 		}
 
 		// True when the boxes overlap or touch.
-		public bool Intersects(Bounds bounds)
-		{
-			Vector3 aLo = min, aHi = max, bLo = bounds.min, bHi = bounds.max;
-			return aLo.x <= bHi.x && aHi.x >= bLo.x && aLo.y <= bHi.y && aHi.y >= bLo.y && aLo.z <= bHi.z && aHi.z >= bLo.z;
-		}
-
 		public static bool operator ==(Bounds a, Bounds b) { return a.center == b.center && a.extents == b.extents; }
 		public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
 
@@ -120,8 +114,6 @@ namespace UnityEngine
 		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
 		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
 
-		public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
-
 		public override string ToString() { return "Origin: " + m_Origin + ", Dir: " + m_Direction; }
 	}
 
@@ -137,13 +129,11 @@ namespace UnityEngine
 	}
 
 	// Deterministic pseudo-random numbers: a fixed-seed generator, so every run gives the same
-	// sequence unless seed is set.
+	// sequence.
 	public static class Random
 	{
 		static int s_Seed = 12345;
 		static System.Random rng = new System.Random(s_Seed);
-
-		public static int seed { get { return s_Seed; } set { s_Seed = value; rng = new System.Random(value); } }
 
 		// Between 0 and 1.
 		public static float value { get { return (float)rng.NextDouble(); } }

@@ -80,7 +80,6 @@ namespace UnityEngine
 			if (mode == ForceMode.Force || mode == ForceMode.Acceleration) torque += t; else angularVelocity += t;
 		}
 		public void WakeUp() { }
-		public void Sleep() { }
 	}
 
 	public struct RaycastHit
@@ -306,10 +305,9 @@ namespace UnityEngine
 	{
 		public bool orthographic = true;
 		public float orthographicSize = 5;
-		public float nearClipPlane = 0.3f, farClipPlane = 1000;
+		public float nearClipPlane = 0.3f;
 		public float depth;
 		public int cullingMask = -1;
-		public Color backgroundColor;
 		public Rect rect = new Rect(0, 0, 1, 1);
 
 		public static Camera main

@@ -192,11 +192,6 @@ namespace UnityEngine
 			return SlerpUnclamped(from, to, maxDegreesDelta / angle);
 		}
 
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			return SlerpUnclamped(a, b, Mathf.Clamp01(t));
-		}
-
 		static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
 		{
 			double d = Dot(a, b);

@@ -8,19 +8,12 @@ namespace UnityEngine
 	public class Texture : Object
 	{
 		public int width = 64, height = 64;
-		public FilterMode filterMode;
-		public TextureWrapMode wrapMode;
 	}
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
-	public enum TextureFormat { ARGB32, RGB24, Alpha8 }
 
 	/// <summary>A blank placeholder texture.</summary>
 	public class Texture2D : Texture
 	{
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
-		public void Apply() { }
 	}
 
 	public class Shader : Object
@@ -49,7 +42,6 @@ namespace UnityEngine
 		public Vector4 GetVector(string p) { return Get(p, new Vector4(0, 0, 0, 0)); }
 		public void SetFloat(string p, float v) { props[p] = v; }
 		public float GetFloat(string p) { return Get(p, 0f); }
-		public void SetTexture(string p, Texture t) { props[p] = t; }
 	}
 
 	public class Renderer : Component
@@ -105,7 +97,6 @@ namespace UnityEngine
 			foreach (Vector3 v in verts) b.Encapsulate(v);
 			bounds = b;
 		}
-		public void RecalculateNormals() { }
 
 		/// <summary>A 1x1 quad centred on the origin, facing -z, as an imported plane would be.</summary>
 		public static Mesh Quad()
@@ -219,11 +210,8 @@ namespace UnityEngine
 	public class LineRenderer : Renderer
 	{
 		public Vector3[] points = new Vector3[0];
-		public bool useWorldSpace = true;
 		public void SetVertexCount(int n) { Array.Resize(ref points, n); }
 		public void SetPosition(int i, Vector3 p) { points[i] = p; }
-		public void SetWidth(float start, float end) { }
-		public void SetColors(Color start, Color end) { }
 	}
 
 	public class ParticleSystem : Component
@@ -282,13 +270,8 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class AudioClip : Object { }
-
 	public sealed class AudioSource : Behaviour
 	{
-		public AudioClip clip;
-		public float volume = 1, pitch = 1;
-		public bool loop, playOnAwake = true;
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }

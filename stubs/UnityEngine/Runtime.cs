@@ -9,7 +9,7 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		static float scaledDelta, realTime, unscaledDelta;
+		static float scaledDelta, realTime;
 		internal static bool inFixed;
 		public static float time { get; private set; }
 		public static float fixedTime { get; internal set; }
@@ -17,14 +17,12 @@ namespace UnityEngine
 		public static float timeScale = 1;
 		public static float fixedDeltaTime = 0.02f;
 		public static float deltaTime { get { return inFixed ? fixedDeltaTime : scaledDelta; } }
-		public static float unscaledDeltaTime { get { return unscaledDelta; } }
 		public static float realtimeSinceStartup { get { return realTime; } }
 
-		internal static void Reset() { time = 0; fixedTime = 0; frameCount = 0; timeScale = 1; realTime = 0; scaledDelta = 0; unscaledDelta = 0; inFixed = false; }
+		internal static void Reset() { time = 0; fixedTime = 0; frameCount = 0; timeScale = 1; realTime = 0; scaledDelta = 0; inFixed = false; }
 		internal static void BeginFrame(float dt)
 		{
 			frameCount++;
-			unscaledDelta = dt;
 			realTime += dt;
 			scaledDelta = dt * timeScale;
 			time += scaledDelta;
@@ -34,10 +32,8 @@ namespace UnityEngine
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position, deltaPosition;
 		public float deltaTime;
-		public int tapCount;
 		public TouchPhase phase;
 	}
 
@@ -62,7 +58,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int b) { return !buttons[b] && before[b]; }
 		public static bool GetKey(KeyCode k) { return keys.Contains(k); }
 		public static bool GetKeyDown(KeyCode k) { return keys.Contains(k) && !keysBefore.Contains(k); }
-		public static bool GetKeyUp(KeyCode k) { return !keys.Contains(k) && keysBefore.Contains(k); }
 		public static bool GetKey(string name) { return GetKey(KeyByName(name)); }
 		public static bool GetKeyDown(string name) { return GetKeyDown(KeyByName(name)); }
 		public static KeyCode KeyByName(string name)
@@ -161,7 +156,6 @@ namespace UnityEngine
 			Engine.log.Add(line);
 			Console.WriteLine(line);
 		}
-		public static void LogWarning(object message) { Log("Warning: " + message); }
 		public static void LogError(object message) { Log("Error: " + message); }
 	}
 }
