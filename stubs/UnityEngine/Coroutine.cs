@@ -45,7 +45,7 @@ namespace UnityEngine
 		{
 			bool more;
 			try { more = c.routine.MoveNext(); }
-			catch (Exception e) when (!Engine.rethrow)
+			catch (Exception e)
 			{
 				Debug.LogError(e.GetType().Name + ": " + e.Message + " in coroutine of " + c.owner.GetType().Name + "\n" + e.StackTrace);
 				more = false;

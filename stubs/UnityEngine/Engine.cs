@@ -14,7 +14,6 @@ namespace UnityEngine
 		/// <summary>Every line that Debug.Log and print wrote.</summary>
 		public static List<string> log = new List<string>();
 		public static bool quit;
-		public static bool rethrow;
 		public static float frameTime = 1f / 60f;
 
 		internal static List<GameObject> objects = new List<GameObject>();
@@ -155,7 +154,6 @@ namespace UnityEngine
 			Coroutines.RunInvokes();
 			Coroutines.Resume(0);
 			Each("LateUpdate");
-			GUI.frameLabels.Clear();
 			Each("OnGUI");
 			Coroutines.Resume(2);
 			EndOfFrame();

@@ -32,7 +32,7 @@ namespace UnityEngine
 			if (ps.Length == 1)
 				args[0] = hasValue ? value : (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null);
 			try { return m.Invoke(target, args); }
-			catch (TargetInvocationException e) when (!Engine.rethrow)
+			catch (TargetInvocationException e)
 			{
 				Debug.LogError(e.InnerException.GetType().Name + ": " + e.InnerException.Message + " in " + target.GetType().Name + "." + m.Name + "\n" + e.InnerException.StackTrace);
 				return null;

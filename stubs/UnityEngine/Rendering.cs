@@ -205,7 +205,6 @@ namespace UnityEngine
 			return new Bounds(new Vector3((1 - a % 3) * s.x / 2, (a / 3 - 1) * s.y / 2, 0), new Vector3(s.x, s.y, 0));
 		}
 	}
-	internal class TextMeshRenderer { }
 
 	public class LineRenderer : Renderer
 	{
@@ -258,7 +257,6 @@ namespace UnityEngine
 
 	public static class GUI
 	{
-		internal static HashSet<string> frameLabels = new HashSet<string>();
 		static readonly Dictionary<string, string> shown = new Dictionary<string, string>();
 		/// <summary>Nothing is drawn: a label is logged when its text at that place changes.</summary>
 		public static void Label(Rect position, string text)
