@@ -30,7 +30,7 @@ namespace UnityEngine
 			objects.Clear(); destroyQueue.Clear(); destroyTimers.Clear(); log.Clear();
 			Coroutines.running.Clear(); Coroutines.invokes.Clear();
 			Physics.Reset();
-			Time.Reset(); Input.Reset(); Application.loadedLevel = 0; AudioListener.volume = 1;
+			Time.Reset(); Input.Reset(); Random.Reset(); Application.loadedLevel = 0; AudioListener.volume = 1;
 			pendingLevel = -1; quit = false; fixedAccumulator = 0;
 		}
 

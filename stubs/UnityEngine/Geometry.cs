@@ -132,8 +132,8 @@ namespace UnityEngine
 	// sequence.
 	public static class Random
 	{
-		static int s_Seed = 12345;
-		static System.Random rng = new System.Random(s_Seed);
+		static System.Random rng = new System.Random(12345);
+		internal static void Reset() { rng = new System.Random(12345); }
 
 		// Between 0 and 1.
 		public static float value { get { return (float)rng.NextDouble(); } }
