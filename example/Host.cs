@@ -68,10 +68,11 @@ public static class Host
 		return best == null ? at : best.WorldToScreenPoint(at);
 	}
 
+	/// <summary>Clicks the named object where it is seen; false when it is missing or off the screen.</summary>
 	public static bool Tap(string name)
 	{
 		Vector3 p = ScreenPoint(name);
-		if (p.x < 0) return false;
+		if (p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height) return false;
 		Click(p.x, p.y);
 		return true;
 	}

@@ -30,6 +30,7 @@ public static class Program
 				Console.WriteLine("? " + line.Trim());
 			}
 		}
+		PlayerPrefs.Save();
 		return 0;
 	}
 

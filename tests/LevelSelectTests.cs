@@ -84,6 +84,7 @@ public class LevelSelectTests
 	{
 		OpenLevelSelect();
 		PlayerPrefs.SetInt("CurrentLevel", 5);
+		Assert.False(Host.Tap("Tile9"));
 		Host.Tap("Tile3");
 		Host.Wait(1.5f);
 		Assert.Equal(0, Application.loadedLevel);

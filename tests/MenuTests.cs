@@ -61,7 +61,9 @@ public class MenuTests
 	[Fact]
 	public void OptionsVolumeKnobChangesTheVolumeAndSavesItOnRelease()
 	{
-		Launch();
+		string file = System.IO.Path.GetTempFileName();
+		Host.Launch(null, file);
+		Host.Wait(0.5f);
 		Host.Tap("Options");
 		Assert.Equal(0, Y("OptionsScreen"));
 		Vector3 knob = Host.ScreenPoint("VolumeKnob");
@@ -74,6 +76,10 @@ public class MenuTests
 		Assert.Equal(0.75f, PlayerPrefs.GetFloat("Volume"), 2);
 		Host.Tap("OptionsBack");
 		Assert.Equal(-4000, Y("OptionsScreen"));
+		Host.Key("Escape");
+		Host.Tap("ExitConfirm");
+		Host.Launch(null, file);
+		Assert.Equal(0.75f, PlayerPrefs.GetFloat("Volume"), 2);
 	}
 
 	[Fact]

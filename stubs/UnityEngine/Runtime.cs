@@ -99,7 +99,7 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
 		public static int loadedLevel { get; internal set; }
 		public static void LoadLevel(int index) { Engine.pendingLevel = index; }
-		public static void Quit() { Engine.quit = true; Debug.Log("Application.Quit"); }
+		public static void Quit() { Engine.quit = true; PlayerPrefs.Save(); Debug.Log("Application.Quit"); }
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
 	}
 
