@@ -8,8 +8,8 @@ using UnityEngine;
 /// a door (d) is one cell wide and two high, a pressure plate (p) two cells wide, a moving platform (m) four,
 /// a warp (w) two wide and three high, lightning (z) and the white queen (q) two high.
 /// Buttons and plates target every door, platform and warp of the level, wired as the characters come:
-/// a wall button lists them all, a plate holds one COD_PressurePlate per target, and a warp is reached
-/// through its child Link, a SimpleMessenger that sends it LinkedButton. With no button or plate in the
+/// a wall button lists them all, a plate holds one COD_PressurePlate per target, and a warp answers their
+/// ButtonDown itself (COD_WarpPoint.LinkedButton). With no button or plate in the
 /// level, platforms and warps work from the start (autoEnable, autoActivate).
 /// </summary>
 public static partial class Scenes
@@ -112,8 +112,6 @@ public static partial class Scenes
 				Mesh g = glass.GetComponent<MeshFilter>().sharedMesh;
 				g.vertices = g.vertices.Select(v => v + new Vector3(0, 2.15f / 2, 0)).ToArray();
 				g.RecalculateBounds();
-				GameObject link = Kit.Make("Link", w.transform, Vector3.zero);
-				Kit.Add<SimpleMessenger>(link, x => { x.target = w.transform; x.message = "LinkedButton"; });
 				COD_WarpPoint warp = Kit.Add<COD_WarpPoint>(w, x =>
 				{
 					x.autoActivate = auto;
@@ -132,7 +130,7 @@ public static partial class Scenes
 					warp.destination = a.gameObject;
 				}
 				else warp.destination = w;
-				AddTarget(link);
+				AddTarget(w);
 				break;
 			}
 			case 's':
@@ -210,7 +208,7 @@ public static partial class Scenes
 		Kit.Add<COD_PressurePlate>(plate, x => { x.target = target; x.onMat = Kit.Art("PlateOn"); x.offMat = Kit.Art("PlateOff"); });
 	}
 
-	/// <summary>A door, platform or warp link: every button and plate so far targets it.</summary>
+	/// <summary>A door, platform or warp: every button and plate so far targets it.</summary>
 	static void AddTarget(GameObject t)
 	{
 		mechTargets.Add(t);

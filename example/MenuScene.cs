@@ -39,6 +39,7 @@ public static partial class Scenes
 		Kit.Add<COD_Exit_Confirm>(exit.Find("ExitConfirm").gameObject, null);
 		Kit.Add<COD_Exit_Cancel>(exit.Find("ExitCancel").gameObject, null);
 		Kit.Add<COD_ExitGame>(exit.gameObject, e => e.exitApp = true);
+		Kit.Add<MenuExit>(exit.gameObject, null);
 
 		Transform wipe = Prompt("ClearSavePrompt", ui, "WipeConfirm", "WipeCancel");
 		wipe.Find("ExitText").GetComponent<TextMesh>().text = "Clear all saved progress?";

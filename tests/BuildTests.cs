@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The first scripts run on the stand-in engine, in small scenes built here.</summary>
-public class BuildTests
+public class BuildTests : ScriptTest
 {
 	static void Scene(Action build)
 	{
@@ -47,14 +47,9 @@ public class BuildTests
 		Scene(() =>
 		{
 			Camera();
-			GameObject load = Kit.Make("LoadManagerPrefab", null, Vector3.zero);
-			COD_LoadManager lm = load.AddComponent<COD_LoadManager>();
-			lm.left = Kit.Panel("Left", load.transform, 0, 50, 100, UIPanel.Anchor.Left, UIPanel.Pivot.Left, Vector2.zero, true);
-			lm.right = Kit.Panel("Right", load.transform, 0, 50, 100, UIPanel.Anchor.Right, UIPanel.Pivot.Right, Vector2.zero, true);
-			Engine.MakePrefab(load);
 			mm = Kit.Add<MenuManager>(Kit.Make("MenuManager", null, Vector3.zero), m =>
 			{
-				m.loadManagerPrefab = load;
+				m.loadManagerPrefab = Scenes.LoadManagerPrefab();
 				m.sButton = Kit.Panel("Start", null, 0, 20, 10, UIPanel.Anchor.Centre, UIPanel.Pivot.Centre, Vector2.zero, true);
 				m.oButton = Kit.Panel("Options", null, 0, 20, 10, UIPanel.Anchor.Centre, UIPanel.Pivot.Centre, Vector2.zero, true);
 				m.cButton = Kit.Panel("Continue", null, 0, 20, 10, UIPanel.Anchor.Centre, UIPanel.Pivot.Centre, Vector2.zero, true);

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The end of a level: the end's sequence and the score, the end screen, its buttons, the end scene.</summary>
-public class EndTests
+public class EndTests : ScriptTest
 {
 	/// <summary>Tiny levels 1..n in a fresh folder: the Kat walks left three cells into the end (0.6 s).</summary>
 	static string Levels(params string[] ends)

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Build mode (issue 7) and the items in play (issue 8), in tiny level files written per test.</summary>
-public class ItemTests
+public class ItemTests : ScriptTest
 {
 	static COD_UIMgr ui;
 	static COD_KatMovement kat;

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Scene 0's level select: tiles, pages and loading a level through COD_LoadManager.</summary>
-public class LevelSelectTests
+public class LevelSelectTests : ScriptTest
 {
 	static LSManager OpenLevelSelect()
 	{

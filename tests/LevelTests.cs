@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Levels from example/levels: setup and intro, the Start button, the Kat's walk, the camera.</summary>
-public class LevelTests
+public class LevelTests : ScriptTest
 {
 	static void Level(int n, bool tutorialSeen = false)
 	{
@@ -150,12 +150,13 @@ public class LevelTests
 		Input.SetKey(KeyCode.E, true);
 		Engine.Seconds(2.5f);
 		Input.SetKey(KeyCode.E, false);
+		COD_InputManager input = Find<COD_InputManager>();
 		Assert.Equal(5, cam.camera.orthographicSize);
-		Assert.Equal(0.5f, PlayerPrefs.GetFloat("ZoomLevel"));
+		Assert.Equal(0.5f, input.zoomLevel);
 		Input.SetKey(KeyCode.R, true);
 		Engine.Seconds(1);
 		Input.SetKey(KeyCode.R, false);
-		Assert.InRange(PlayerPrefs.GetFloat("ZoomLevel"), 0.74f, 0.76f);
-		Assert.Equal(10 * PlayerPrefs.GetFloat("ZoomLevel"), cam.camera.orthographicSize);
+		Assert.InRange(input.zoomLevel, 0.74f, 0.76f);
+		Assert.Equal(10 * input.zoomLevel, cam.camera.orthographicSize);
 	}
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Level mechanisms (issue 9) and the physics they rest on (issue 6), in tiny level files.</summary>
-public class MechanismTests
+public class MechanismTests : ScriptTest
 {
 	/// <summary>Level 1 of a temp folder holding the grid (rows top first), started with the Start button.</summary>
 	static COD_KatMovement Play(params string[] grid) { return Play(1, grid); }
@@ -129,7 +129,6 @@ public class MechanismTests
 		Assert.Equal(4.5f, lowest, 3);
 		Assert.True(paddled);
 		Near(new Vector3(8.5f, 6.5f, 0), kat.transform.position);
-		Assert.DoesNotContain(Engine.log, l => l.StartsWith("Error"));
 	}
 
 	[Fact]

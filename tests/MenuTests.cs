@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Scene 0, the main menu, driven by clicks as the example does.</summary>
-public class MenuTests
+public class MenuTests : ScriptTest
 {
 	internal static void Launch()
 	{
@@ -95,7 +95,7 @@ public class MenuTests
 		Assert.Equal(0, Y("MainScreen"));
 
 		Host.Key("Escape");
-		Assert.NotNull(GameObject.Find("ExitPrompt"));
+		Assert.Equal(0.85f, GameObject.Find("ExitPrompt").renderer.material.color.a);
 		Assert.Equal("Are you sure you want to exit?", GameObject.Find("ExitText").GetComponent<TextMesh>().text);
 		Host.Tap("ExitCancel");
 		Assert.Null(GameObject.Find("ExitPrompt"));

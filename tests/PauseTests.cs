@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The pause menu of a level: Options and Resume, the volume bar, the controls pages, restart and exit.</summary>
-public class PauseTests
+public class PauseTests : ScriptTest
 {
 	/// <summary>A walled room with the Kat on its floor, started with Start; no intro.</summary>
 	static COD_KatMovement Started()

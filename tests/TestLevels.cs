@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using Xunit;
 
 /// <summary>Tiny level files for the tests, and a level played from its start.</summary>
 static class TestLevels
@@ -26,4 +27,11 @@ static class TestLevels
 		Engine.Seconds(1.2f);
 		return (COD_KatMovement)UnityEngine.Object.FindObjectOfType(typeof(COD_KatMovement));
 	}
+}
+
+/// <summary>Every test fails when a script threw: the stand-in logs the exception as an error line.
+/// A message sent with no receiver is logged too and, as in Unity, is no fault.</summary>
+public abstract class ScriptTest : IDisposable
+{
+	public void Dispose() { Assert.DoesNotContain(Engine.log, l => l.StartsWith("Error") && !l.EndsWith("has no receiver!")); }
 }

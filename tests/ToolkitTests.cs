@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The UI toolkit (panels, texts, mask, text wrap) and the small helpers, in small scenes under a pixel UI camera.</summary>
-public class ToolkitTests
+public class ToolkitTests : ScriptTest
 {
 	static Font font;
 

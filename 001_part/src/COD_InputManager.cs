@@ -253,13 +253,13 @@ public class COD_InputManager : MonoBehaviour
 			
 			if(Input.GetKey("e"))
 			{
-					// Holding e zooms in at 0.25 per second; the zoom is saved as it changes.
+					// Holding e zooms in at 0.25 per second; the value is not written to
+					// PlayerPrefs here.
 					zoomLevel -= 0.25f * Time.deltaTime;
 
 					zoomLevel = Mathf.Clamp(zoomLevel,0.5f,1);
 					
 					currentCamScr.ZoomControl(zoomLevel);
-					PlayerPrefs.SetFloat("ZoomLevel",zoomLevel);
 			}
 			
 			if(Input.GetKey("r"))
@@ -270,7 +270,6 @@ public class COD_InputManager : MonoBehaviour
 				zoomLevel = Mathf.Clamp(zoomLevel,0.5f,1);
 					
 				currentCamScr.ZoomControl(zoomLevel);
-				PlayerPrefs.SetFloat("ZoomLevel",zoomLevel);
 			}
 		}
 

@@ -148,6 +148,8 @@ public class COD_WarpPoint : MonoBehaviour
 		transform.tag = "Interactive";
 	}
 	
+	public void ButtonDown() { LinkedButton(); }
+	
 	public void Pause()
 	{
 		stopped = true;

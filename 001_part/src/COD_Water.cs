@@ -5,7 +5,7 @@ public class COD_Water : MonoBehaviour
 {
 	public void OnTriggerEnter( Collider @object ) 
 	{
-		if( @object.transform.tag == "Player") @object.SendMessage("EnterWater", SendMessageOptions.DontRequireReceiver);
+		if( @object.transform.tag == "Player") @object.SendMessage("EnterWater");
 	}
 	
 	/// <summary>
@@ -14,11 +14,11 @@ public class COD_Water : MonoBehaviour
 	/// </summary>
 	public void OnTriggerStay( Collider @object ) 
 	{
-		if( @object.transform.tag == "Player" ) @object.SendMessage("EnterWater", SendMessageOptions.DontRequireReceiver);
+		if( @object.transform.tag == "Player" ) @object.SendMessage("EnterWater");
 	}
 	
 	public void OnTriggerExit( Collider @object ) 
 	{
-		if( @object.transform.tag == "Player" ) @object.SendMessage("ExitWater", SendMessageOptions.DontRequireReceiver);
+		if( @object.transform.tag == "Player" ) @object.SendMessage("ExitWater");
 	}
 }

@@ -8,7 +8,6 @@ public class SimpleMessenger : MonoBehaviour {
 		// Sends message to target with no argument; no receiver is not an error.
 		target.SendMessage(message, SendMessageOptions.DontRequireReceiver);
 	}
-	public virtual void ButtonDown() { Interact(); }
 	public virtual void Main() {
 	}
 }
