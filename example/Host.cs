@@ -88,7 +88,7 @@ public static class Host
 
 	public static void Wait(float seconds) { Engine.Seconds(seconds); }
 
-	/// <summary>The object: whether it is active, its position, and each component's public fields.</summary>
+	/// <summary>The object: whether it is active, its position, each component's public fields and a renderer's texture and colour.</summary>
 	public static string Print(string name)
 	{
 		GameObject go = GameObject.Find(name);
@@ -100,6 +100,8 @@ public static class Host
 			s.Append("  ").Append(c.GetType().Name);
 			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 				s.Append(' ').Append(f.Name).Append('=').Append(Show(f.GetValue(c)));
+			if (c is Renderer r && r.sharedMaterial != null)
+				s.Append(" texture=").Append(Show(r.sharedMaterial.mainTexture)).Append(" color=").Append(r.sharedMaterial.color);
 			s.AppendLine();
 		}
 		return s.ToString().TrimEnd();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -225,7 +226,9 @@ public static partial class Scenes
 		GameObject skip = Plate("Skip", t, new Vector3(-15, -9, -0.2f), 5, 2, "UI");
 
 		COD_LevelIntro intro = root.AddComponent<COD_LevelIntro>();
-		intro.dialogue = pages.Select(p => new LeoDialogue { text = p, monitorText = "", eyes = Emotions.Happy, mouth = Emotions.Happy, monitor = MonitorIcons.kat_neutral }).ToArray();
+		intro.dialogue = pages.Select(Page).ToArray();
+		foreach (FieldInfo f in typeof(COD_LevelIntro).GetFields())
+			if (f.FieldType == typeof(Texture2D) && !f.IsNotSerialized) f.SetValue(intro, new Texture2D(64, 64) { name = f.Name });
 		intro.frameTime = 0.1f;
 		intro.leoText = leoText;
 		intro.leoEyes = eyes.transform;
@@ -238,6 +241,22 @@ public static partial class Scenes
 		Kit.Add<SimpleMessenger>(next, m => { m.target = t; m.message = "Next"; });
 		Kit.Add<SimpleMessenger>(back, m => { m.target = t; m.message = "Prev"; });
 		Kit.Add<COD_EndIntro>(skip, e => e.mgr = intro);
+	}
+
+	/// <summary>One intro line as Leo's page: `TEXT`, or `EYES MOUTH ICON | TEXT | MONITOR TEXT`, the last part optional.</summary>
+	static LeoDialogue Page(string line)
+	{
+		string[] p = line.Split('|');
+		if (p.Length < 2) return new LeoDialogue { text = line, monitorText = "", eyes = Emotions.Happy, mouth = Emotions.Happy, monitor = MonitorIcons.kat_neutral };
+		string[] face = p[0].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		return new LeoDialogue
+		{
+			eyes = Enum.Parse<Emotions>(face[0]),
+			mouth = Enum.Parse<Emotions>(face[1]),
+			monitor = Enum.Parse<MonitorIcons>(face[2]),
+			text = p[1].Trim(),
+			monitorText = p.Length > 2 ? p[2].Trim() : ""
+		};
 	}
 
 	/// <summary>A flat w by h plate with a blank texture (its mesh sized, not its scale, so children keep theirs) and a thin box.</summary>

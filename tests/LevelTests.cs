@@ -50,13 +50,22 @@ public class LevelTests : ScriptTest
 		Assert.InRange(early, 1, Typed(leo) - 20);
 		Assert.False(leo.isPlaying);
 		Assert.False(intro.backButton.gameObject.activeSelf);
+		Assert.False(intro.speechbox.Find("Bg").renderer.enabled);
 		Host.Tap("Next");
-		Engine.Frames(2);
+		Engine.Seconds(0.7f);
 		Assert.Equal(intro.dialogue[1].text, leo.text);
 		Assert.True(intro.backButton.gameObject.activeSelf);
+		Assert.Equal("eyes_suprised", intro.leoEyes.renderer.sharedMaterial.mainTexture.name);
+		Assert.Equal("kat_unimpressed", intro.monitor.renderer.sharedMaterial.mainTexture.name);
+		Assert.Equal("I know how to walk.", intro.speechBoxText.text);
+		Assert.True(intro.speechBoxText.renderer.enabled);
+		Host.Tap("Next");
+		Engine.Frames(2);
+		Assert.Equal("eyes_wink", intro.leoEyes.renderer.sharedMaterial.mainTexture.name);
+		Assert.False(intro.speechBoxText.renderer.enabled);
 		Host.Tap("Back");
 		Engine.Frames(2);
-		Assert.Equal(intro.dialogue[0].text, leo.text);
+		Assert.Equal(intro.dialogue[1].text, leo.text);
 		Assert.False(ui.tutPrompt.gameObject.activeSelf);
 
 		Host.Tap("Skip");
