@@ -63,6 +63,17 @@ public class MechanismTests : ScriptTest
 		Assert.False(plate.activated);
 		Near(new Vector3(5.5f, 2.5f, 0), Pos("Door", "Upper"));
 		Near(new Vector3(5.5f, 1.5f, 0), Pos("Door", "Lower"));
+
+		// Let go half a second into opening, the door turns back: the opening move stops and is
+		// not left to mark the door as terrain while it still closes.
+		block = Kit.Quad("Block", null, new Vector3(3, 1.5f, 0), 2, 2);
+		while (!plate.activated) Engine.Frame();
+		UnityEngine.Object.Destroy(block);
+		Engine.Seconds(1.2f);
+		Assert.Equal("Bounds", GameObject.Find("Door").transform.Find("Upper").tag);
+		Engine.Seconds(0.5f);
+		Assert.Equal("Terrain", GameObject.Find("Door").transform.Find("Upper").tag);
+		Near(new Vector3(5.5f, 2.5f, 0), Pos("Door", "Upper"));
 	}
 
 	[Fact]

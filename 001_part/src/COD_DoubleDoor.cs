@@ -46,6 +46,7 @@ public class COD_DoubleDoor : MonoBehaviour {
   }
 
   public virtual void CheckInput() {
+    StopAllCoroutines();
     // With no registered buttons, 0 >= 0, so any call opens the doors.
     if(buttonsDown >= buttonsRequired)
       StartCoroutine(MoveDoors(true));
