@@ -68,6 +68,16 @@ public class LevelTests : ScriptTest
 		Assert.Equal(intro.dialogue[1].text, leo.text);
 		Assert.False(ui.tutPrompt.gameObject.activeSelf);
 
+		// Back during a page's pause before Leo speaks drops that page: it is not finished over the page paged back to.
+		Host.Tap("Back");
+		Engine.Frames(2);
+		Host.Tap("Next");
+		Engine.Seconds(0.3f);
+		Host.Tap("Back");
+		Engine.Seconds(1);
+		Assert.Equal(intro.dialogue[0].text, leo.text);
+		Assert.Equal("eyes_happy", intro.leoEyes.renderer.sharedMaterial.mainTexture.name);
+
 		Host.Tap("Skip");
 		Engine.Seconds(3);
 		Assert.True(intro == null);

@@ -89,6 +89,7 @@ public class COD_LevelIntro : MonoBehaviour
 	
 	public void ChangePage()
 	{
+		StopAllCoroutines();
 		StartCoroutine(PageProcess());
 	}
 
