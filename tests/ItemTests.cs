@@ -289,6 +289,29 @@ public class ItemTests : ScriptTest
 	}
 
 	[Fact]
+	public void ALadderThatFoundNoLandingOverBridgesLocksNeitherOnceMovedToPlainGround()
+	{
+		Level("bridge 2, ladder 1",
+			"...#.......................",
+			"...#...........#...........",
+			"...#.....###...###########.",
+			"...#.......................",
+			"K..#.......................",
+			"##############...##########");
+		Build();
+		GameObject lower = Place(2, 15.5f, 0.5f), upper = Place(2, 13.5f, 3.5f), ladder = Place(5, 15, 2);
+		Resume();
+		Engine.Seconds(1);
+		Assert.False(ladder.GetComponent<COD_Ladder>().deployed);
+		Build();
+		Drag(new Vector3(15, 2, 0), new Vector3(21, 2, 0));
+		Resume();
+		Engine.Seconds(2);
+		Assert.True(ladder.GetComponent<COD_Ladder>().deployed);
+		Assert.False(lower.GetComponent<COD_ItemPlacement>().locked || upper.GetComponent<COD_ItemPlacement>().locked);
+	}
+
+	[Fact]
 	public void AKatapultPreviewsItsAimLaunchesTheKatAfterItsDelayAndSheLandsFurtherOn()
 	{
 		Level("katapult 1",
@@ -324,6 +347,24 @@ public class ItemTests : ScriptTest
 		}
 		Assert.InRange(fired - entered, 115, 125);
 		Assert.Equal(new Vector3(32.5f, 3.5f, 0), kat.transform.position);
+	}
+
+	[Fact]
+	public void ABallOverTheKatsHeadDoesNotStopHerLeapUpTheWallItRestsOn()
+	{
+		Level("ball 1",
+			"......................",
+			"......................",
+			"......................",
+			"..........############",
+			"K.........############",
+			"######################");
+		Build();
+		Assert.Equal(new Vector3(9.5f, 4.5f, 0), Place(4, 9.2f, 4.2f).transform.position);
+		Resume();
+		Engine.Seconds(3);
+		Assert.Equal(3.5f, kat.transform.position.y);
+		Assert.True(kat.transform.position.x > 12);
 	}
 
 	[Fact]

@@ -826,7 +826,7 @@ public class COD_KatMovement : MonoBehaviour
 						if (f3.collider != null)
 							if (f3.collider.transform.tag == "Item")
 							{
-								if (!f3.collider.transform.GetComponent(typeof(COD_Ball)) || !f3.collider.transform.GetComponent(typeof(COD_Katapult)))
+								if (!f3.collider.transform.GetComponent(typeof(COD_Ball)) && !f3.collider.transform.GetComponent(typeof(COD_Katapult)))
 									return false;
 							}
 							else
@@ -834,7 +834,7 @@ public class COD_KatMovement : MonoBehaviour
 						if (f4.collider != null)
 							if (f4.collider.transform.tag == "Item")
 							{
-								if (!f4.collider.transform.GetComponent(typeof(COD_Ball)) || !f4.collider.transform.GetComponent(typeof(COD_Katapult)))
+								if (!f4.collider.transform.GetComponent(typeof(COD_Ball)) && !f4.collider.transform.GetComponent(typeof(COD_Katapult)))
 									return false;
 							}
 							else

@@ -217,6 +217,11 @@ public class COD_Ladder : MonoBehaviour
 	    				lowerBridges[0]=rayHit2.collider.transform;
 	    				lowerBridges[1]=null;
 	    				}
+	    				else
+	    				{
+	    				lowerBridges[0]=null;
+	    				lowerBridges[1]=null;
+	    				}
 	    			validGround=true;
 	    			// Finding ground j rows lower uses up j rows of the six-row budget. For
 	    			// example, j=2 gives limit 4 and rGround -2.5.
@@ -296,6 +301,11 @@ public class COD_Ladder : MonoBehaviour
 	    			else if(rayHit1.collider.name!="Bridge" && rayHit2.collider.name=="Bridge")
 	    			{
 	    			upperBridges[0]=rayHit2.collider.transform;
+	    			upperBridges[1]=null;
+	    			}
+	    			else
+	    			{
+	    			upperBridges[0]=null;
 	    			upperBridges[1]=null;
 	    			}
 	    			
