@@ -58,6 +58,7 @@ public class Abduction : COD_EndLevel {
 
 	public override IEnumerator Enter(COD_KatMovement nkat) {
 	  if(!entering) {
+      entering = true;
   	  levelUI = (COD_UIMgr) FindObjectOfType(typeof(COD_UIMgr));
 
   	  if(levelUI != null) {
@@ -90,7 +91,6 @@ public class Abduction : COD_EndLevel {
   	    if(yDiff != 0)
           katAnim.Jump(0.4f);
     
-      entering = true;
       // Copies the character's depth into the target so the position loop below can reach exact
       // equality.
       katPos.z = kat.transform.position.z;

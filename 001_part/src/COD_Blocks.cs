@@ -160,7 +160,7 @@ public class COD_Blocks : MonoBehaviour
 
             // The block attaches only when both rays hit the same moving platform. It is then
             // placed one unit above the platform's origin in local space.
-            if (!falling && rightHit.collider.transform.GetComponent<COD_MovingPlatform>() && leftHit.collider.transform == rightHit.collider.transform && rightHit.collider.transform != transform.parent)
+            if (!falling && rightHit.collider && leftHit.collider && rightHit.collider.transform.GetComponent<COD_MovingPlatform>() && leftHit.collider.transform == rightHit.collider.transform && rightHit.collider.transform != transform.parent)
             {
                 transform.parent = rightHit.collider.transform;
                 onPlatform = true;
@@ -172,7 +172,7 @@ public class COD_Blocks : MonoBehaviour
                 transform.tag = "BG";
                 gameObject.layer = 0;
             }
-            else if (!rightHit.collider.transform.GetComponent<COD_MovingPlatform>() || !leftHit.collider.transform.GetComponent<COD_MovingPlatform>())
+            else if (!rightHit.collider || !leftHit.collider || !rightHit.collider.transform.GetComponent<COD_MovingPlatform>() || !leftHit.collider.transform.GetComponent<COD_MovingPlatform>())
             {
                 onPlatform = false;
             }

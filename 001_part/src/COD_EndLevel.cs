@@ -34,9 +34,8 @@ public class COD_EndLevel : MonoBehaviour {
 	}
 
 	public virtual IEnumerator Enter(COD_KatMovement nkat) {
-	  // The entering flag is set only after the half-second wait, so a second Enter during that
-	  // wait runs again.
 	  if(!entering) {
+      entering = true;
   	  levelUI = (COD_UIMgr) FindObjectOfType(typeof(COD_UIMgr));
 
   	  if(levelUI != null) {
@@ -64,7 +63,6 @@ public class COD_EndLevel : MonoBehaviour {
 	    else
         katAnim.Jump(0.4f);
     
-      entering = true;
       endPos.z = kat.transform.position.z;
 	    StartCoroutine(EnterProcess());
     }

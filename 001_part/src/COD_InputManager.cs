@@ -231,9 +231,7 @@ public class COD_InputManager : MonoBehaviour
 				
 				if(gameTarget != null)
 				{
-					// ItemBase is absent here, unlike the press check, so a camera selected via
-					// ItemBase gets no Deselect on release.
-					if(gameTarget.collider.transform.tag == "BG" || gameTarget.collider.transform.tag == "Terrain" || gameTarget.collider.transform.tag == "Bounds"|| gameTarget.collider.transform.tag == "Player")
+					if(gameTarget.collider.transform.tag == "BG" || gameTarget.collider.transform.tag == "Terrain" || gameTarget.collider.transform.tag == "Bounds"|| gameTarget.collider.transform.tag == "Player" || gameTarget.collider.transform.tag == "ItemBase")
 					{
 							currentCam.SendMessage("Deselect",SendMessageOptions.DontRequireReceiver);
 					}

@@ -20,12 +20,11 @@ public class Computer : COD_EndLevel {
 	}
 	
 	/// <summary>
-	/// Only the first call does anything; entering is set after the half-second wait, so a second
-	/// call during that wait would also pass the check.
+	/// Only the first call does anything.
 	/// </summary>
 	public override IEnumerator Enter (COD_KatMovement nkat) {
 		if(!entering) {
-			
+			entering = true;
 			
 			levelUI = (COD_UIMgr) FindObjectOfType(typeof(COD_UIMgr));			
 			if(levelUI != null) {
@@ -62,8 +61,6 @@ public class Computer : COD_EndLevel {
 					katAnim.Jump(0.4f);
 			} else if( yDiff != 0 )
 				katAnim.Jump(0.4f);
-			
-			entering = true;
 
 			// Copying z makes the loop's exact equality test reachable, since Lerp only moves
 			// toward katPos.

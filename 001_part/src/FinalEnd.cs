@@ -52,7 +52,7 @@ public class FinalEnd : COD_EndLevel {
 	
 	public override IEnumerator Enter (COD_KatMovement nkat) {
 		if(!entering) {
-			
+			entering = true;
 			
 			levelUI = (COD_UIMgr) FindObjectOfType(typeof(COD_UIMgr));			
 			if(levelUI != null) {
@@ -85,8 +85,6 @@ public class FinalEnd : COD_EndLevel {
 					katAnim.Jump(0.4f);
 			} else if( yDiff != 0 )
 				katAnim.Jump(0.4f);
-
-			entering = true;
 
 			katPos.z = kat.transform.position.z;
 			StartCoroutine( EnterProcess() );
