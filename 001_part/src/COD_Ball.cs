@@ -151,7 +151,7 @@ public class COD_Ball : MonoBehaviour
                 }
             }
         } else {
-            sinking = false;
+            sinking = true;
             rigidbody.drag = 0;
             force = 1;
         }
@@ -242,13 +242,13 @@ public class COD_Ball : MonoBehaviour
                                             
                                             // Out-of-bounds edges and Lightning objects never
                                             // count as footing.
-                                            if (exitHit1.collider.tag == "Bounds") {continue;}
+                                            if (exitHit1.collider.tag == "Bounds" || exitHit2.collider.tag == "Bounds") {continue;}
                                             if (exitHit1.collider.transform.GetComponent (typeof(Lightning)) != null || exitHit2.collider.transform.GetComponent (typeof(Lightning)) != null) {continue;}
                                             Vector3 point = new Vector3 (hitPosition.x + 1 + i, hitPosition.y + k, 0);
                                             float distance = Vector3.Distance (transform.position, point);
                                             // Require a clear line from the ball to the spot, so
                                             // the rider is not ejected through a wall.
-                                            if  (Physics.Raycast(transform.position, point - transform.position, out katRayhit, distance))
+                                            if  (Physics.Raycast(transform.position, point - transform.position, out katRayhit, distance, layerMask))
                                             {
                                                 continue;
                                             }
@@ -299,7 +299,7 @@ public class COD_Ball : MonoBehaviour
                                                 if (rb2 != null && !rb2.sleeping) {continue;}
                                             }
                                             
-                                            if (exitHit1.collider.tag == "Bounds") {continue;}
+                                            if (exitHit1.collider.tag == "Bounds" || exitHit2.collider.tag == "Bounds") {continue;}
                                             if (exitHit1.collider.transform.GetComponent (typeof(Lightning)) != null || exitHit2.collider.transform.GetComponent (typeof(Lightning)) != null) {continue;}
                                             Vector3 point = new Vector3 (hitPosition.x  - 1 - i, hitPosition.y+ k, 0);
                                             float distance = Vector3.Distance (transform.position, point);
@@ -535,7 +535,7 @@ public class COD_Ball : MonoBehaviour
         rigidbody.angularVelocity = lastAVelocity;
         // Restart movement checks only while a rider is inside. The 0.7 s delay lets the ball pick
         // up speed again before a stop is judged.
-        if (katInside && !IsInvoking ("CheckMovement")) {InvokeRepeating ("CheckMovement", 0.7f, 0.3f);}
+        if (katInside && !exiting && !IsInvoking ("CheckMovement")) {InvokeRepeating ("CheckMovement", 0.7f, 0.3f);}
     }
 
     public void Main () {}

@@ -20,8 +20,8 @@ public class COD_FPSIndicator : MonoBehaviour {
 	// Update is called once per frame
 	public void Update () {
 		timeleft -= Time.deltaTime;
-		// Averages per-frame rates scaled by timeScale, so a paused game reads 0.
-		accum += Time.timeScale / Time.deltaTime;
+		// Averages per-frame rates scaled by timeScale, so a paused frame, with no delta, counts 0.
+		accum += Time.deltaTime > 0 ? Time.timeScale / Time.deltaTime : 0;
 		++frames;
 		
 		// Interval ended - update GUI text and start new interval

@@ -542,10 +542,10 @@ public class COD_KatMovement : MonoBehaviour
 					return;
 			}
 		
+			CheckItems();
+			
 			if (waitForSensor)
 				waitForSensor = false;
-			
-			CheckItems();
 		}
 	}
 		

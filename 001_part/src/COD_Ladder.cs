@@ -61,7 +61,7 @@ public class COD_Ladder : MonoBehaviour
 	{   
 		Mesh rmesh = ((MeshFilter)extender.GetComponent(typeof(MeshFilter))).mesh;
 		Vector3[] rvertices = rmesh.vertices;
-		while(rvertices[2].y!=0)
+		while(rvertices[2].y!=0 || rvertices[0].y!=0)
 			{
 			rvertices[2].y = Mathf.MoveTowards (rvertices[2].y, 0, 3*Time.deltaTime);
 			rvertices[3].y=rvertices[2].y;
@@ -77,12 +77,12 @@ public class COD_Ladder : MonoBehaviour
 			scale.y=height/2;
 			extender.renderer.material.mainTextureScale=scale;
 			
-			float offsetY=Mathf.MoveTowards (renderer.material.mainTextureOffset.y, 0, 1.5f*Time.deltaTime);
+			float offsetY=Mathf.MoveTowards (extender.renderer.material.mainTextureOffset.y, 0, 1.5f*Time.deltaTime);
 			Vector2 offset=extender.renderer.material.mainTextureOffset;
 			offset.y=offsetY;
 			extender.renderer.material.mainTextureOffset=offset;
 			
-			if(renderer.material.mainTextureOffset.y==0)
+			if(extender.renderer.material.mainTextureOffset.y==0)
 				{
 				Vector2 reset=extender.renderer.material.mainTextureOffset;
 				reset.y=1;
@@ -509,7 +509,7 @@ public class COD_Ladder : MonoBehaviour
 	public IEnumerator RepeatCheck()
 	{
 	// Rechecks once per physics step until the space above is clear.
-	yield return typeof(WaitForFixedUpdate);
+	yield return new WaitForFixedUpdate();
 	CheckDismount();
 	}
 
@@ -562,12 +562,12 @@ public class COD_Ladder : MonoBehaviour
 		scale.y=height/2;
 		extender.renderer.material.mainTextureScale=scale;
 			
-		float offsetY=Mathf.MoveTowards (renderer.material.mainTextureOffset.y, 0, 1.5f*Time.deltaTime);
+		float offsetY=Mathf.MoveTowards (extender.renderer.material.mainTextureOffset.y, 0, 1.5f*Time.deltaTime);
 		Vector2 offset=extender.renderer.material.mainTextureOffset;
 		offset.y=offsetY;
 		extender.renderer.material.mainTextureOffset=offset;
 			
-		if(renderer.material.mainTextureOffset.y==0)
+		if(extender.renderer.material.mainTextureOffset.y==0)
 			{
 			Vector2 reset=extender.renderer.material.mainTextureOffset;
 			reset.y=1;

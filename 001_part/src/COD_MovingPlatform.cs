@@ -296,9 +296,7 @@ public class COD_MovingPlatform : MonoBehaviour {
                 && !Physics.Raycast(new Vector3(transform.position.x + 1, transform.position.y + 1 + Hazard2Y, transform.position.z - 5), Vector3.forward, 20f, recoverMask)
                 && !Physics.Raycast(new Vector3(transform.position.x + 2, transform.position.y + 1 + Hazard3Y, transform.position.z - 5), Vector3.forward, 20f, recoverMask)
                 && !Physics.Raycast(new Vector3(transform.position.x + 3, transform.position.y + 1 + Hazard4Y, transform.position.z - 5), Vector3.forward, 20f, recoverMask)) {
-                    // This branch does not require raycasting, unlike the downward and sideways
-                    // ones.
-                    if (katOnboard == true && katStuck == true) {
+                    if (katOnboard == true && katStuck == true && raycasting == true) {
                         raycasting = false;
                         Physics.Raycast(new Vector3(kat.transform.position.x, kat.transform.position.y - 1, kat.transform.position.z - 10), Vector3.forward, out hitCrush5, 20f, layerMask);
                         Physics.Raycast(new Vector3((kat.transform.position.x + 1), kat.transform.position.y - 1, kat.transform.position.z - 10), Vector3.forward, out hitCrush6, 20f, layerMask);

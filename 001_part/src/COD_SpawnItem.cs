@@ -45,9 +45,9 @@ public class COD_SpawnItem : MonoBehaviour
 			// Stores the price before counters change so a later Replace returns exactly what was
 			// charged.
 			itemScr.val = currentCost;
-			// One pending half and one pending free credit are used by each spawn; both flags can
-			// be set together.
-			if(refCount > 0)
+			// Each spawn uses the credit its price came from: a pending free credit, else a pending
+			// half credit.
+			if(refCount > 0 && freeCount == 0)
 			{
 				itemScr.wasHalf = true;
 				refCount--;

@@ -574,15 +574,16 @@ public class COD_UIMgr : MonoBehaviour
 	public virtual IEnumerator Ended()
 	{
 		float progress = 0;
+		float frac = 0;
 		float iStart = inventory.transform.position.y;
 		float uStart = upperBar.transform.position.y;
-		// The loop runs until both parts reach -2 and 26 exactly. Lerp clamps the fraction at 1,
-		// so this takes about one second.
-		while (inventory.transform.position.y != -2 || upperBar.transform.position.y != 26)
+		// The loop runs until the fraction reaches 1, where Lerp puts both parts on -2 and 26, so
+		// this takes about one second.
+		while (frac < 1)
 		{
 			// Dividing progress by 1 gives a duration of one second. Change the divisor to change
 			// how long the slide takes.
-			float frac = progress/1;
+			frac = progress/1;
 			Vector3 pos = inventory.transform.position;
 			pos.y = Mathf.Lerp(iStart, -2, frac);
 			inventory.transform.position = pos;
