@@ -221,32 +221,30 @@ public class LeoText : UIText {
 						break;
 					}
 					case Pivot.Left:{ //Middle Left
-						// yOffset uses the line count, not the 1.2 spacing, so middle and bottom
-						// pivots sit slightly off for multi-line text.
-						yOffset = -line / 2f;
+						yOffset = -((line - 1) * 1.2f + 1) / 2f;
 						break;
 					}
 					case Pivot.Centre:{ //Middle Centre
-						yOffset = -line / 2f;
+						yOffset = -((line - 1) * 1.2f + 1) / 2f;
 						xOffset = -maxWidth / 2f;
 						break;
 					}
 					case Pivot.Right:{ //Middle Right
-						yOffset = -line / 2f;
+						yOffset = -((line - 1) * 1.2f + 1) / 2f;
 						xOffset = -maxWidth;
 						break;
 					}
 					case Pivot.Bot_Left:{ //Bottom Left
-						yOffset = -line;
+						yOffset = -((line - 1) * 1.2f + 1);
 						break;
 					}
 					case Pivot.Bot_Centre:{ //Bottom Centre
-						yOffset = -line;
+						yOffset = -((line - 1) * 1.2f + 1);
 						xOffset = -maxWidth / 2f;
 						break;
 					}
 					case Pivot.Bot_Right:{ //Bottom Right
-						yOffset = -line;
+						yOffset = -((line - 1) * 1.2f + 1);
 						xOffset = -maxWidth;
 						break;
 					}
@@ -315,30 +313,30 @@ public class LeoText : UIText {
 						break;
 					}
 					case Pivot.Left:{ //Middle Left
-						yOffset = -line / 2f;
+						yOffset = -((line - 1) * 1.2f + 1) / 2f;
 						break;
 					}
 					case Pivot.Centre:{ //Middle Centre
-						yOffset = -line / 2f;
+						yOffset = -((line - 1) * 1.2f + 1) / 2f;
 						xOffset = -longestLine / 2f;
 						break;
 					}
 					case Pivot.Right:{ //Middle Right
-						yOffset = -line / 2f;
+						yOffset = -((line - 1) * 1.2f + 1) / 2f;
 						xOffset = -longestLine;
 						break;
 					}
 					case Pivot.Bot_Left:{ //Bottom Left
-						yOffset = -line;
+						yOffset = -((line - 1) * 1.2f + 1);
 						break;
 					}
 					case Pivot.Bot_Centre:{ //Bottom Centre
-						yOffset = -line;
+						yOffset = -((line - 1) * 1.2f + 1);
 						xOffset = -longestLine / 2f;
 						break;
 					}
 					case Pivot.Bot_Right:{ //Bottom Right
-						yOffset = -line;
+						yOffset = -((line - 1) * 1.2f + 1);
 						xOffset = -longestLine;
 						break;
 					}

@@ -133,7 +133,10 @@ public class UIPanel : MonoBehaviour
         Utilities.AddPanel(this);
 
         uiCam = Utilities.uiCam;
-        mesh = new Mesh();
+        if (mesh == null)
+        {
+            mesh = new Mesh();
+        }
 
         UIPanel parent = null;
         if (transform.parent != null)

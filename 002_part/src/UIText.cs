@@ -540,22 +540,22 @@ public class UIText : MonoBehaviour
             {
                 case Pivot.Top_Centre: xOffset = -maxWidth/2f; break;
                 case Pivot.Top_Right: xOffset = -maxWidth; break;
-                case Pivot.Left: yOffset = -(line/2f); break;
+                case Pivot.Left: yOffset = -(((line-1)*lineGap+1)/2f); break;
                 case Pivot.Centre:
-                    yOffset = -(line/2f);
+                    yOffset = -(((line-1)*lineGap+1)/2f);
                     xOffset = -maxWidth/2f;
                     break;
                 case Pivot.Right:
-                    yOffset = -(line/2f);
+                    yOffset = -(((line-1)*lineGap+1)/2f);
                     xOffset = -maxWidth;
                     break;
-                case Pivot.Bot_Left: yOffset = -line; break;
+                case Pivot.Bot_Left: yOffset = -((line-1)*lineGap+1); break;
                 case Pivot.Bot_Centre:
-                    yOffset = -line;
+                    yOffset = -((line-1)*lineGap+1);
                     xOffset = -maxWidth/2f;
                     break;
                 case Pivot.Bot_Right:
-                    yOffset = -line;
+                    yOffset = -((line-1)*lineGap+1);
                     xOffset = -maxWidth;
                     break;
                 
@@ -632,22 +632,22 @@ public class UIText : MonoBehaviour
             {
                 case Pivot.Top_Centre: xOffset = -maxLength/2f; break;
                 case Pivot.Top_Right: xOffset = -maxLength; break;
-                case Pivot.Left: yOffset = -(line/2f); break;
+                case Pivot.Left: yOffset = -(((line-1)*lineGap+1)/2f); break;
                 case Pivot.Centre:
-                    yOffset = -(line/2f);
+                    yOffset = -(((line-1)*lineGap+1)/2f);
                     xOffset = -maxLength/2f;
                     break;
                 case Pivot.Right:
-                    yOffset = -(line/2f);
+                    yOffset = -(((line-1)*lineGap+1)/2f);
                     xOffset = -maxLength;
                     break;
-                case Pivot.Bot_Left: yOffset = -line; break;
+                case Pivot.Bot_Left: yOffset = -((line-1)*lineGap+1); break;
                 case Pivot.Bot_Centre:
-                    yOffset = -line;
+                    yOffset = -((line-1)*lineGap+1);
                     xOffset = -maxLength/2f;
                     break;
                 case Pivot.Bot_Right:
-                    yOffset = -line;
+                    yOffset = -((line-1)*lineGap+1);
                     xOffset = -maxLength;
                     break;
                 
