@@ -941,7 +941,7 @@ public class COD_KatMovement : MonoBehaviour
 	/// Runs a leap: a 0.25 s pause, the jump or fall animation, then a straight lerp of x and y
 	/// from the start to tgt over duration seconds with the collider as a trigger.
 	/// </summary>
-	public virtual System.Collections.IEnumerator LeapProcess(Vector3 tgt, Boo.Lang.ICallable postJump, COD_Ladder ladder, COD_Ball ball, COD_Katapult kPult, float animTime, float duration, bool jumpDown)
+	public virtual IEnumerator LeapProcess(Vector3 tgt, Boo.Lang.ICallable postJump, COD_Ladder ladder, COD_Ball ball, COD_Katapult kPult, float animTime, float duration, bool jumpDown)
 	{
 		
 		acting = true;
@@ -969,7 +969,7 @@ public class COD_KatMovement : MonoBehaviour
 		else
 			animator.Jump(animTime);
 		// The lift starts 30 percent into the animation, e.g. 0.15 s when animTime is 0.5.
-		yield return new WaitForSeconds((float)3*animTime/(float)10);
+		yield return new WaitForSeconds(3*animTime/10);
 
 		Vector3 jumpStart = transform.position;
 		jumping = true;
@@ -986,26 +986,22 @@ public class COD_KatMovement : MonoBehaviour
 		{
 			frac = progress/duration;
 			
-			float tY;
 			Vector3 tPos = transform.position;
-			tY = Mathf.Lerp (jumpStart.y, tgt.y, frac);
-			tPos.y = tY;
+			tPos.y = Mathf.Lerp (jumpStart.y, tgt.y, frac);
 			transform.position = tPos;
 				
-			float tX = Mathf.Lerp (jumpStart.x, tgt.x, frac);
-			Vector3 tempY = transform.position;
-			tempY.x = tX;
-			transform.position = tempY;
+			Vector3 tempX = transform.position;
+			tempX.x = Mathf.Lerp (jumpStart.x, tgt.x, frac);
+			transform.position = tempX;
 
 			progress += Time.deltaTime;
 			yield return null;
 		}
 	
 		// Fix position upon landing
-		float jtempZ = tgt.x;
-		Vector3 jrV3 = transform.position;
-		jrV3.x = jtempZ;
-		transform.position = jrV3;
+		Vector3 landPos = transform.position;
+		landPos.x = tgt.x;
+		transform.position = landPos;
 		
 		acting = false;
 		target = transform.position;
@@ -1190,19 +1186,16 @@ public class COD_KatMovement : MonoBehaviour
 				
 				// The collider shrinks to 1.25 by 1.25 while falling and Land restores 2 by 2 with
 				// centre y 0.5; the two sizes must stay paired.
-				float newSizeX = 1.25f;
 				Vector3 nsx = katCollider.size;
-				nsx.x = newSizeX;
+				nsx.x = 1.25f;
 				katCollider.size = nsx;
 				
-				float newSizeY = 1.25f;
 				Vector3 nsy = katCollider.size;
-				nsy.y = newSizeY;
+				nsy.y = 1.25f;
 				katCollider.size = nsy;
 				
-				float newCenterY = 0.125f;
 				Vector3 nsc = katCollider.center;
-				nsc.y = newCenterY;
+				nsc.y = 0.125f;
 				katCollider.center = nsc;
 				
 				canPulse = false;
@@ -1261,7 +1254,7 @@ public class COD_KatMovement : MonoBehaviour
 	/// Ends physics flight: turns kinematic, restores the 2 by 2 collider and glides to the nearest
 	/// tile centre at 3 units per second. Pulsing resumes only when katEnabled is set.
 	/// </summary>
-	public virtual System.Collections.IEnumerator Land (bool anim)
+	public virtual IEnumerator Land (bool anim)
 	{
 		if (anim && !inCBall)
 			yield return new WaitForSeconds(0.2f);
@@ -1271,19 +1264,16 @@ public class COD_KatMovement : MonoBehaviour
 		rigidbody.useGravity = false;
 		rigidbody.interpolation = RigidbodyInterpolation.None;
 		
-		int newSize = 2;
 		Vector3 ns = katCollider.size;
-		ns.x = newSize;
+		ns.x = 2;
 		katCollider.size = ns;
 		
-		int newSizeY = 2;
 		Vector3 ny = katCollider.size;
-		ny.y = newSizeY;
+		ny.y = 2;
 		katCollider.size = ny;
 				
-		float newCenterY = 0.5f;
 		Vector3 nsc = katCollider.center;
-		nsc.y = newCenterY;
+		nsc.y = 0.5f;
 		katCollider.center = nsc;
 		
 		// Rounds to the cell centre above, e.g. y 2.3 gives ceil(2.3)-0.5 = 2.5.
@@ -1316,17 +1306,14 @@ public class COD_KatMovement : MonoBehaviour
 	public virtual void FixedUpdate ()
 	{	
 		Vector3 posZ = transform.position;
-		float zTemp = zPos;
-		posZ.z = zTemp;
+		posZ.z = zPos;
 		transform.position = posZ;
 		
 		if (currentVehicle == null)
 		{
-			int layerMask;
+			int waterMask = 1 << 4;
 		
-			layerMask = 1 << 4;
-		
-			Collider[] hitColliders = Physics.OverlapSphere(new Vector3((transform.position.x + 0.5f), (transform.position.y + 0.5f), transform.position.z), 1, layerMask);
+			Collider[] hitColliders = Physics.OverlapSphere(new Vector3((transform.position.x + 0.5f), (transform.position.y + 0.5f), transform.position.z), 1, waterMask);
 			if (hitColliders.Length > 0)
 			{
 				if (!jumpProcess)
@@ -1346,7 +1333,7 @@ public class COD_KatMovement : MonoBehaviour
 	/// Stops flight on water and sinks the character to two tiles below the rounded cell, e.g. y
 	/// 2.3 gives 3-2.5 = 0.5.
 	/// </summary>
-	public virtual System.Collections.IEnumerator HitWater ()
+	public virtual IEnumerator HitWater ()
 	{
 		rigidbody.isKinematic = true;
 		rigidbody.useGravity = false;
@@ -1359,19 +1346,16 @@ public class COD_KatMovement : MonoBehaviour
 		sleepCheck = false;
 		canMove = false;
 		
-		int newSize = 2;
 		Vector3 ns = katCollider.size;
-		ns.x = newSize;
+		ns.x = 2;
 		katCollider.size = ns;
 		
-		int newSizeY = 2;
 		Vector3 ny = katCollider.size;
-		ny.y = newSizeY;
+		ny.y = 2;
 		katCollider.size = ny;
 				
-		float newCenterY = 0.5f;
 		Vector3 nsc = katCollider.center;
-		nsc.y = newCenterY;
+		nsc.y = 0.5f;
 		katCollider.center = nsc;
 		
 		target.x = Mathf.Ceil(transform.position.x) - 0.5f;
@@ -1407,19 +1391,16 @@ public class COD_KatMovement : MonoBehaviour
 			rigidbody.useGravity = false;
 			rigidbody.interpolation = RigidbodyInterpolation.None;
 			
-			int newSize = 2;
 			Vector3 ns = katCollider.size;
-			ns.x = newSize;
+			ns.x = 2;
 			katCollider.size = ns;
 		
-			int newSizeY = 2;
 			Vector3 ny = katCollider.size;
-			ny.y = newSizeY;
+			ny.y = 2;
 			katCollider.size = ny;
 				
-			float newCenterY = 0.5f;
 			Vector3 nsc = katCollider.center;
-			nsc.y = newCenterY;
+			nsc.y = 0.5f;
 			katCollider.center = nsc;
 				
 			target.x = Mathf.Ceil(transform.position.x) - 0.5f;
@@ -1455,15 +1436,13 @@ public class COD_KatMovement : MonoBehaviour
 	/// </summary>
 	public virtual void AbortPlatform ()
 	{
-		float newTempXPos = Mathf.Ceil(transform.position.x) - 0.5f;
 		Vector3 newTempX = transform.position;
-		newTempX.x = newTempXPos;
+		newTempX.x = Mathf.Ceil(transform.position.x) - 0.5f;
 		transform.position = newTempX;
 		
-		float newTempY = Mathf.Ceil(transform.position.y) - 0.5f;
-		Vector3 newTempY2 = transform.position;
-		newTempY2.y = newTempY;
-		transform.position = newTempY2;
+		Vector3 newTempY = transform.position;
+		newTempY.y = Mathf.Ceil(transform.position.y) - 0.5f;
+		transform.position = newTempY;
 
 		transform.parent = null;
 		currentVehicle = null;
@@ -1476,7 +1455,7 @@ public class COD_KatMovement : MonoBehaviour
 	/// Presses a button once; a button already activated is ignored. Movement resumes only after
 	/// the character is enabled again.
 	/// </summary>
-	public virtual System.Collections.IEnumerator ClickButton (bool low, COD_Button button)
+	public virtual IEnumerator ClickButton (bool low, COD_Button button)
 	{
 		if (!button.activated)
 		{
@@ -1539,7 +1518,7 @@ public class COD_KatMovement : MonoBehaviour
 	/// Hides the character, leaves any flight, and after 0.5 s puts it back at the position it had
 	/// in Start.
 	/// </summary>
-	public virtual System.Collections.IEnumerator Rescue ()
+	public virtual IEnumerator Rescue ()
 	{	
 		flash.Emit(5);
 		renderer.enabled = false;
@@ -1553,19 +1532,16 @@ public class COD_KatMovement : MonoBehaviour
 			rigidbody.useGravity = false;
 			rigidbody.interpolation = RigidbodyInterpolation.None;
 			
-			int newSize = 2;
 			Vector3 ns = katCollider.size;
-			ns.x = newSize;
+			ns.x = 2;
 			katCollider.size = ns;
 		
-			int newSizeY = 2;
 			Vector3 ny = katCollider.size;
-			ny.y = newSizeY;
+			ny.y = 2;
 			katCollider.size = ny;
 				
-			float newCenterY = 0.5f;
 			Vector3 nsc = katCollider.center;
-			nsc.y = newCenterY;
+			nsc.y = 0.5f;
 			katCollider.center = nsc;
 			
 			sleepCheck = false;
@@ -1781,9 +1757,5 @@ public class COD_KatMovement : MonoBehaviour
 			katEnabled = false;
 			currentVehicle.SendMessage("Pause", SendMessageOptions.DontRequireReceiver);
 		}
-	}
-	
-	public virtual void Main()
-	{
 	}
 }
