@@ -16,7 +16,7 @@ public class COD_KatTrigger : MonoBehaviour {
 		// ball, so ordinary walking into triggers does nothing.
 		if(kMove.katapulting && !kMove.landed && !kMove.inCBall){
 			if(collider.transform.tag == "Water"){
-				bool inWater = false;
+				bool groundBelow = false;
 				RaycastHit hit = new RaycastHit();
 				RaycastHit hit2 = new RaycastHit();
 				Physics.Raycast(new Vector3(transform.position.x,transform.position.y,transform.position.z),Vector3.down,out hit,2);
@@ -25,12 +25,12 @@ public class COD_KatTrigger : MonoBehaviour {
 				// below; if either hits something not tagged Water, this counts as a ground
 				// landing.
 				if(hit.collider != null && hit.collider.transform.tag != "Water"){
-					inWater = true;
+					groundBelow = true;
 				}
 				if(hit2.collider != null && hit2.collider.transform.tag != "Water"){
-					inWater = true;
+					groundBelow = true;
 				}
-				if(!inWater){ //If the Kat has not already hit the water...
+				if(!groundBelow){ //If there is no ground below...
 					if(!kMove.inWater){
 						StartCoroutine(kMove.HitWater()); //Begin the Finish sequence.
 					}

@@ -3,22 +3,22 @@ using UnityEngine;
 [System.Serializable]
 public class COD_Water : MonoBehaviour
 {
-	public void OnTriggerEnter( Collider @object ) 
+	public void OnTriggerEnter( Collider other ) 
 	{
-		if( @object.transform.tag == "Player") @object.SendMessage("EnterWater");
+		if( other.transform.tag == "Player") other.SendMessage("EnterWater");
 	}
 	
 	/// <summary>
 	/// Repeats EnterWater every physics step while inside, so its receiver must tolerate repeated
 	/// calls.
 	/// </summary>
-	public void OnTriggerStay( Collider @object ) 
+	public void OnTriggerStay( Collider other ) 
 	{
-		if( @object.transform.tag == "Player" ) @object.SendMessage("EnterWater");
+		if( other.transform.tag == "Player" ) other.SendMessage("EnterWater");
 	}
 	
-	public void OnTriggerExit( Collider @object ) 
+	public void OnTriggerExit( Collider other ) 
 	{
-		if( @object.transform.tag == "Player" ) @object.SendMessage("ExitWater");
+		if( other.transform.tag == "Player" ) other.SendMessage("ExitWater");
 	}
 }
