@@ -195,7 +195,4 @@ public class COD_Animator : MonoBehaviour {
 		
 	}
 	
-	public virtual void  Main (){
-	}
-	
 }

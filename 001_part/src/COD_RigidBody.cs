@@ -40,10 +40,5 @@ public class COD_RigidBody : MonoBehaviour {
 	}//CheckMovement
 	
 	
-	public virtual void  Main (){
-		
-	}//Main
-	
-	
 	
 }//CODRigidBody
