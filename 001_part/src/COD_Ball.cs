@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityScript.Lang;
-using Boo.Lang.Runtime;
 
 [System.Serializable]
 public class COD_Ball : MonoBehaviour
@@ -450,7 +449,7 @@ public class COD_Ball : MonoBehaviour
         // Fixed 0.75 s wait that is not scaled by kMod.
         while (t < 0.75f)
         {
-            t += Time.deltaTime * 1;
+            t += Time.deltaTime;
             yield return null;
         }
         rigidbody.isKinematic = false;
@@ -537,8 +536,4 @@ public class COD_Ball : MonoBehaviour
         // up speed again before a stop is judged.
         if (katInside && !exiting && !IsInvoking ("CheckMovement")) {InvokeRepeating ("CheckMovement", 0.7f, 0.3f);}
     }
-
-    public void Main () {}
-
-
 }    
