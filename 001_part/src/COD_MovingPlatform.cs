@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using System.Collections.Generic;
 
 [System.Serializable]
 public class COD_MovingPlatform : MonoBehaviour {
@@ -93,8 +92,8 @@ public class COD_MovingPlatform : MonoBehaviour {
 
         // This needs a scene object named "Kat" that has a COD_KatMovement. Without it,
         // GetComponent is called on null and Start throws.
-        var baddie = GameObject.Find("Kat");
-        kat = (COD_KatMovement)baddie.GetComponent(typeof(COD_KatMovement));
+        var katObject = GameObject.Find("Kat");
+        kat = (COD_KatMovement)katObject.GetComponent(typeof(COD_KatMovement));
 
         // An axis the platform never moves on gets wide clamp limits, so clamping in Update leaves
         // that coordinate alone.
@@ -194,8 +193,8 @@ public class COD_MovingPlatform : MonoBehaviour {
                 || Physics.Raycast(new Vector3(transform.position.x + 2, transform.position.y + 1, transform.position.z - 5), Vector3.forward, 20f, katMask)
                 || Physics.Raycast(new Vector3(transform.position.x + 3, transform.position.y + 1, transform.position.z - 5), Vector3.forward, 20f, katMask)) {
 
-                var baddie = GameObject.Find("Kat");
-                kat = (COD_KatMovement)baddie.GetComponent(typeof(COD_KatMovement));
+                var katObject = GameObject.Find("Kat");
+                kat = (COD_KatMovement)katObject.GetComponent(typeof(COD_KatMovement));
                 katOnboard = true;
                 katStuck = true;
                 raycasting = true;
