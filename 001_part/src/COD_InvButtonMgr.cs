@@ -23,17 +23,11 @@ public class COD_InvButtonMgr : MonoBehaviour
     public int katapultN;
     public int ballN;
     public int ladderN;
-    
-    public COD_InvButtonMgr()
-    {
-    }
 
     public virtual void Start()
     {
         invMgr = this.transform.parent;
         invMgrScr = (COD_UIMgr) invMgr.GetComponent(typeof(COD_UIMgr));
-        
-        return;
     }
 
     /// <summary>
@@ -110,9 +104,5 @@ public class COD_InvButtonMgr : MonoBehaviour
         {
             item5Scr.Hide();
         }
-    }
-
-    public virtual void Main()
-    {
     }
 }

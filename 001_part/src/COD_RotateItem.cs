@@ -31,9 +31,5 @@ public class COD_RotateItem : MonoBehaviour {
 		
 	}//End Up
 	
-	public virtual void  Main (){
-		
-	}//Main
-	
 	
 }//End Class
