@@ -8,9 +8,6 @@ public class COD_PPLadder : MonoBehaviour
 
 	private COD_Ladder ladderScr;
 
-	public COD_PPLadder() {
-	}
-
 	public virtual void Start()
 	{
 		Mesh mesh = ((MeshFilter)transform.GetComponent(typeof(MeshFilter))).mesh;
@@ -19,30 +16,24 @@ public class COD_PPLadder : MonoBehaviour
 		// height 5 lifts them by 3.
 		vertices[2].y += height - 2;
 		vertices[3].y += height - 2;
-		float num = vertices[2].y - vertices[0].y;
+		float meshHeight = vertices[2].y - vertices[0].y;
 		Vector2 textureScale = renderer.material.mainTextureScale;
 		// One texture repeat per 2 units of mesh height, so a 6-unit ladder tiles the texture 3
 		// times.
-		textureScale.y = num / 2f;
+		textureScale.y = meshHeight / 2f;
 		renderer.material.mainTextureScale = textureScale;
 		mesh.vertices = vertices;
 		mesh.RecalculateBounds();
 		ladderScr = (COD_Ladder)transform.GetComponent(typeof(COD_Ladder));
 		ladderScr.katTarget = new Vector3(transform.position.x, transform.position.y + (height - 2), transform.position.z);
 		BoxCollider boxCollider = transform.collider as BoxCollider;
-		int num2 = height;
 		Vector3 size = boxCollider.size;
 		// The collider spans the full height, centred at height/2 - 0.5; height 4 puts the centre
 		// at 1.5.
-		size.y=(float)num2;
+		size.y=height;
 		boxCollider.size = size;
-		float num3 = height / 2f - 0.5f;
 		Vector3 center = boxCollider.center;
-		center.y=(float)num3;
+		center.y=height / 2f - 0.5f;
 		boxCollider.center = center;
-	}
-
-	public virtual void Main()
-	{
 	}
 }
