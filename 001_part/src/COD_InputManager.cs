@@ -70,9 +70,8 @@ public class COD_InputManager : MonoBehaviour
 		// units.
 		ppu = height/((camera.orthographicSize*2));
 		
-		float posLerp = Screen.height;
 		// One posUnit is 1% of screen height; posUnit*15 marks the bottom 15% as the edit zone.
-		posUnit = posLerp/100;
+		posUnit = height/100;
 		
 		// Without a saved value zoom starts at 1, the top of the 0.5..1 clamp range.
 		if (PlayerPrefs.HasKey("ZoomLevel")) zoomLevel = PlayerPrefs.GetFloat("ZoomLevel"); else zoomLevel = 1;

@@ -334,7 +334,7 @@ public class COD_ItemPlacement : MonoBehaviour
 			else
 			{
 				transform.position = lastSafe;
-				transform.transform.renderer.enabled = true;
+				renderer.enabled = true;
 			}
 		}
 		
@@ -344,9 +344,8 @@ public class COD_ItemPlacement : MonoBehaviour
 		// Katapult items rest at z -.5 instead of 0.
 		if(transform.GetComponent(typeof(COD_Katapult)))
 		{
-			float zVal = -.5f;
 			Vector3 temp2 = transform.position;
-			temp2.z = zVal;
+			temp2.z = -.5f;
 			transform.position = temp2;
 		}
 

@@ -34,9 +34,8 @@ public class COD_SpawnItem : MonoBehaviour
 			item = (GameObject)Object.Instantiate(@object, new Vector3(0,0,0), Quaternion.identity);
 			item.name = itemName;
 			
-			int zVal = -3;
 			Vector3 temp = item.transform.position;
-			temp.z = zVal;
+			temp.z = -3;
 			item.transform.position = temp;
 
 			itemScr = (COD_ItemPlacement)item.GetComponent(typeof(COD_ItemPlacement));
