@@ -7,10 +7,6 @@ public class COD_OfferTutorial : MonoBehaviour
     private COD_UIMgr UIMgr;
     private COD_AdvancedFader levelFader;
     
-    public COD_OfferTutorial()
-    {
-    }
-
     public virtual void LevelStart()
     {
         UIMgr = (COD_UIMgr) GameObject.Find("LevelUI").GetComponent(typeof(COD_UIMgr));
@@ -25,19 +21,9 @@ public class COD_OfferTutorial : MonoBehaviour
                 body.gameObject.SetActive(true);
 
                 // The tutorial backdrop shows at 0.75 alpha, keeping its own color.
-                var i = 0.75f;
-                float fadeAlpha = i;
-                var j = body.renderer.material.color;
-                float alpha = new System.Single();
-                alpha = fadeAlpha;
-                var gh = alpha;
-                Color fader = new UnityEngine.Color();
-                fader = j;
-                float a = new System.Single();
-                a = gh;
-                fader.a = a;
-                var kl = fader;
-                body.renderer.material.color = kl;
+                Color color = body.renderer.material.color;
+                color.a = 0.75f;
+                body.renderer.material.color = color;
                 
                 // Fades the level fader back out once the tutorial body is shown.
                 levelFader.Fade(0, 5, null, false);
@@ -52,8 +38,6 @@ public class COD_OfferTutorial : MonoBehaviour
             PlayerPrefs.SetInt("TutorialOffered", 1);
             PlayerPrefs.Save();
         }
-        
-        return;
     }
 
     public virtual void Nope()
@@ -78,10 +62,6 @@ public class COD_OfferTutorial : MonoBehaviour
         });
         
         levelFader.Fade(1, 5, func, true);
-    }
-
-    public virtual void Main()
-    {
     }
 
     /// <summary>
