@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using UnityScript.Lang;
 
 [System.Serializable]
 public class COD_CameraControl : MonoBehaviour {
@@ -70,9 +69,9 @@ public class COD_CameraControl : MonoBehaviour {
 		// Move relevent objects to transform variables
 		background = this.transform.FindChild("Background");
 		levelManagerObj = GameObject.FindGameObjectWithTag("LevelManager");
-	    levelManager = ((COD_LevelManager) (object) levelManagerObj.GetComponent(typeof(COD_LevelManager)));
+	    levelManager = (COD_LevelManager)levelManagerObj.GetComponent(typeof(COD_LevelManager));
 	    inputManagerObj = GameObject.Find("InputManager");
-	    inputManager = ((COD_InputManager) (object) inputManagerObj.GetComponent(typeof(COD_InputManager)));
+	    inputManager = (COD_InputManager)inputManagerObj.GetComponent(typeof(COD_InputManager));
 	    // Sets variables for camera control
 	    ppu = Screen.height / GetComponent<Camera>().orthographicSize;
 		float screenWidth = Screen.width;
@@ -94,7 +93,7 @@ public class COD_CameraControl : MonoBehaviour {
 	   }
 	    else {
 			bgMaxY = (28 - GetComponent<Camera>().orthographicSize);
-		};
+		}
 		
 		// A level only gets a raised floor when its height minus 3 exceeds the full view height.
 		if(((levelManager.levelHeight) - 3) > (GetComponent<Camera>().orthographicSize * 2)){
@@ -102,14 +101,14 @@ public class COD_CameraControl : MonoBehaviour {
 	   }
 	    else {
 			bgMinY = 0;
-		};
+		}
 	    // Always centers in new levels, because default max is 50
 		if(levelManager.levelWidth >= 50){
 			// Narrow levels are measured as 50 wide, which keeps the background centred.
 			bgMaxX = levelManager.levelWidth - (currentWidth / 2);
 		} else {
 			bgMaxX = 50 - (currentWidth / 2);
-		};
+		}
 		bgMinX = (0 + (currentWidth / 2));
 		
 		//Calculate background limits
@@ -123,7 +122,7 @@ public class COD_CameraControl : MonoBehaviour {
 		
 		// The camera starts on the first object found with COD_KatMovement before the bounds rays
 		// are cast.
-		kat = ((COD_KatMovement) (object) Object.FindObjectOfType(typeof(COD_KatMovement))).transform;
+		kat = ((COD_KatMovement)Object.FindObjectOfType(typeof(COD_KatMovement))).transform;
 		transform.position = new Vector3(kat.position.x, transform.position.y, transform.position.z);
 		transform.position = new Vector3(transform.position.x, kat.position.y, transform.position.z);
 		RaycastHit hit;
@@ -132,16 +131,16 @@ public class COD_CameraControl : MonoBehaviour {
 		// value, zero on first setup.
 		if(Physics.Raycast(new Vector3(transform.position.x, transform.position.y, 8), Vector3.left, out hit, 1000)){
 			leftBound = hit.point.x;
-		};
+		}
 		if(Physics.Raycast(new Vector3(transform.position.x, transform.position.y, 8), Vector3.right, out hit, 1000)){
 			rightBound = hit.point.x;
-		};
+		}
 		if(Physics.Raycast(new Vector3(transform.position.x, transform.position.y, 8), Vector3.up, out hit, 1000)){
 			topBound = hit.point.y;
-		};
+		}
 		if(Physics.Raycast(new Vector3(transform.position.x, transform.position.y, 8), Vector3.down, out hit, 1000)){
 			botBound = hit.point.y;
-		};
+		}
 		// Limits depend on the bounds above, so this must run after the raycasts.
 		InitialPosition();
 		initialised = true;
@@ -163,13 +162,11 @@ public class COD_CameraControl : MonoBehaviour {
 			// and maximum divide by zero.
 			progressX = ((transform.position.x - bgMinX) / (bgMaxX - bgMinX) * 100);
 			float bgDispX = bgPosMinX + bgPosMaxX * (progressX / 100) * 2;
-			Vector3 newX = new Vector3 (bgDispX, background.localPosition.y, background.localPosition.z);
-	        background.localPosition = newX;
+			background.localPosition = new Vector3 (bgDispX, background.localPosition.y, background.localPosition.z);
 	        
 			progressY = ((transform.position.y - bgMinY) / (bgMaxY - bgMinY) * 100);
 			float bgDispY = bgPosMinY + bgPosMaxY * (progressY / 100) * 2;
-			Vector3 newY = new Vector3 (background.localPosition.x, bgDispY, background.localPosition.z);
-	        background.localPosition = newY;
+			background.localPosition = new Vector3 (background.localPosition.x, bgDispY, background.localPosition.z);
 	        // Input and tracking are ignored while a scripted move holds the camera or ToKat is
 	        // running.
 	        if(!hijacked && released){
@@ -204,7 +201,7 @@ public class COD_CameraControl : MonoBehaviour {
 					}
 				}
 	        }
-		};
+		}
 	}
 	
 	
@@ -217,14 +214,14 @@ public class COD_CameraControl : MonoBehaviour {
 			targetPos = transform.position;
 			// Dragging eases quickly; tracking uses 3.
 			lerpSpeed = 10.0f;
-		};
+		}
 	}
 	
 	public virtual void  Deselect (){
 		if(selected){
 			selected = false;
 			moving = false;
-		};
+		}
 	}
 	
 	public virtual void  InitialPosition (){
@@ -280,7 +277,7 @@ public class COD_CameraControl : MonoBehaviour {
 			trackingKat = false;
 			moving = false;
 			lerpSpeed = 10;
-		};
+		}
 	}
 	
 	public virtual void  LerpTo (Vector3 end, float time){
@@ -305,7 +302,7 @@ public class COD_CameraControl : MonoBehaviour {
 			currentTime += Time.deltaTime;
 			currentTime = Mathf.Clamp(currentTime, 0, time);
 			yield return null;
-		};
+		}
 		// The target is reset to the end point so Update does not pull the camera back.
 		targetPos = transform.position;
 		hijacked = false;
@@ -327,7 +324,7 @@ public class COD_CameraControl : MonoBehaviour {
 			transform.position = new Vector3(transform.position.x, newPosY, transform.position.z);
 			distance = Vector2.Distance(new Vector2(transform.position.x, transform.position.y), new Vector2(targetPos.x, targetPos.y));
 			yield return null;
-		};
+		}
 		released = true;
 		trackingKat = true;
 		moving = true;
