@@ -62,7 +62,7 @@ public class COD_LevelIntro : MonoBehaviour
 	public void Awake()
 	{
 		fader = (COD_AdvancedFader)GameObject.FindGameObjectWithTag("Fader").GetComponent(typeof(COD_AdvancedFader));
-		levelMgr = UnityEngine.Object.FindObjectOfType(typeof(COD_LevelManager)) as COD_LevelManager;
+		levelMgr = Object.FindObjectOfType(typeof(COD_LevelManager)) as COD_LevelManager;
 		currentMouth = mouth_happy;
 	}
 	
@@ -119,11 +119,9 @@ public class COD_LevelIntro : MonoBehaviour
 		// page has text.
 		if(newDialogue.monitorText.Length < 1)
 		{
-			int i = 0;
-			var r = schildren;
-			for(;i < r.Length; i++)
+			for(int i = 0; i < schildren.Length; i++)
 			{
-				r[i].renderer.enabled = false;
+				schildren[i].renderer.enabled = false;
 			}
 		}
 		
@@ -182,11 +180,9 @@ public class COD_LevelIntro : MonoBehaviour
 		{
 			speechbox.gameObject.SetActive(true);
 			speechBoxText.ChangeText(newDialogue.monitorText);
-			int i = 0;
-			var r = schildren;
-			for(;i < r.Length; i++)
+			for(int i = 0; i < schildren.Length; i++)
 			{
-				r[i].renderer.enabled = true;
+				schildren[i].renderer.enabled = true;
 			}
 			// The 0.65 second pause before Leo speaks is skipped once after paging back, then
 			// skipDelays is reset at the end.
