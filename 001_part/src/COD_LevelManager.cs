@@ -111,11 +111,10 @@ public class COD_LevelManager : MonoBehaviour {
 		loadManager = loadManagerObj.GetComponent<COD_LoadManager>();
 
 
-		Renderer[] skinnedRenderers = null;
-		skinnedRenderers = GetComponentsInChildren<Renderer>();
-		foreach (Renderer skinned in skinnedRenderers) {
-			skinned.castShadows = false;
-			skinned.receiveShadows = false;
+		Renderer[] renderers = GetComponentsInChildren<Renderer>();
+		foreach (Renderer rend in renderers) {
+			rend.castShadows = false;
+			rend.receiveShadows = false;
 		}
 
 		// Stored as an int but read into a float; a level with no saved target reads as 0.
@@ -127,9 +126,8 @@ public class COD_LevelManager : MonoBehaviour {
 		if(levelUIObj == null){
 			levelUIObj = (GameObject)Instantiate(levelUIPrefab, new Vector3(0, 0, -7), Quaternion.identity);
 			levelUIObj.name = "LevelUI";
-			int rot = 180;
 			Vector3 localRot = levelUIObj.transform.eulerAngles;
-			localRot.y = rot;
+			localRot.y = 180;
 			levelUIObj.transform.eulerAngles = localRot;
 		}
 
