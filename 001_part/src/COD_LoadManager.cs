@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 [Serializable]
 public class COD_LoadManager : MonoBehaviour {
@@ -102,7 +101,5 @@ public class COD_LoadManager : MonoBehaviour {
 	}
 	public virtual void Load(int level) {
 		Application.LoadLevel(level);
-	}
-	public virtual void Main() {
 	}
 }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using UnityScript.Lang;
 
 [System.Serializable]
 public class COD_UIMgr : MonoBehaviour
