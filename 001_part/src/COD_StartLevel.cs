@@ -21,8 +21,8 @@ public class COD_StartLevel : MonoBehaviour {
 	public virtual void Start(){
 		// Screen height is used on purpose so the layout scales with height; one unit is one
 		// percent of it.
-		float screenWidth = Screen.height;
-		posUnit = screenWidth / 100;
+		float screenHeight = Screen.height;
+		posUnit = screenHeight / 100;
 
 		invBlock = transform.FindChild("InvBlock");
 		// The inventory strip spans the full width and is 15 units tall, anchored at the bottom
