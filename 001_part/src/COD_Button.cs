@@ -71,6 +71,4 @@ public class COD_Button : MonoBehaviour {
       yield return null;
     }
   }
-  
-  public virtual void Main() {}
 }

@@ -102,10 +102,7 @@ public class COD_DoubleDoor : MonoBehaviour {
   }
   
   public virtual void KatPaused(bool paused) {
-    if(paused)
-      frozen = true;
-    else
-      frozen = false;
+    frozen = paused;
   }
 
   /// <summary>
@@ -120,6 +117,4 @@ public class COD_DoubleDoor : MonoBehaviour {
     buttonsDown--;
     CheckInput();
   }
-
-	public virtual void Main () {}
 }

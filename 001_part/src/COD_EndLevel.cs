@@ -116,6 +116,4 @@ public class COD_EndLevel : MonoBehaviour {
   	  bg.renderer.material.color = temp;
     }
 	}
-
-	public virtual void Main () {}
 }

@@ -9,6 +9,4 @@ public class Timer : MonoBehaviour {
 		Utilities.deltaTime = Time.realtimeSinceStartup - lastTime;
 		lastTime = Time.realtimeSinceStartup;
 	}
-	public virtual void Main() {
-	}
 }
