@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 [Serializable]
@@ -17,9 +16,6 @@ public class COD_PressurePlate : MonoBehaviour
 	private RaycastHit hit1;
 
 	private RaycastHit hit2;
-
-	public COD_PressurePlate() {
-	}
 
 	public virtual void Start()
 	{
@@ -38,9 +34,9 @@ public class COD_PressurePlate : MonoBehaviour
 			{
 				// Both rays must hit the same object named "Block" for the plate to count as
 				// pressed; any other hit, or a miss, releases it.
-				if (Physics.Raycast(new Vector3(transform.position.x, transform.position.y + 1, transform.position.z - 5), Vector3.forward, out hit1, (float)10))
+				if (Physics.Raycast(new Vector3(transform.position.x, transform.position.y + 1, transform.position.z - 5), Vector3.forward, out hit1, 10))
 				{
-					if (Physics.Raycast(new Vector3(transform.position.x + 1, transform.position.y + 1, transform.position.z - 5), Vector3.forward, out hit2, (float)20))
+					if (Physics.Raycast(new Vector3(transform.position.x + 1, transform.position.y + 1, transform.position.z - 5), Vector3.forward, out hit2, 20))
 					{
 						// Comparing transforms makes a block count only if it covers both sample
 						// points, one unit apart.
@@ -72,7 +68,7 @@ public class COD_PressurePlate : MonoBehaviour
 			}
 			// The plate is polled every half second, so presses and releases can lag by up to that
 			// long.
-			yield return new WaitForSeconds((float)0.5f);
+			yield return new WaitForSeconds(0.5f);
 		}
 	}
 
@@ -98,9 +94,5 @@ public class COD_PressurePlate : MonoBehaviour
 			}
 			renderer.material = offMat;
 		}
-	}
-
-	public virtual void Main()
-	{
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 [Serializable]
@@ -15,9 +14,6 @@ public class COD_ScoreBooster : MonoBehaviour
 	public int score;
 
 	public UIText indicator;
-
-	public COD_ScoreBooster() {
-	}
 
 	public virtual void Start()
 	{
@@ -51,33 +47,28 @@ public class COD_ScoreBooster : MonoBehaviour
 		collider.enabled = false;
 		renderer.enabled = false;
 		float progress = 0;
-		float num = 0;
+		float frac = 0;
 		// Grows the indicator over 0.3 seconds, holds it for 0.3 seconds, then fades it out over
 		// 0.3 seconds before destroying the object.
-		while (num < 1)
+		while (frac < 1)
 		{
-			num = progress / 0.3f;
-			indicator.transform.localScale = Vector3.Lerp(Vector3.zero, new Vector3(1, 1, 1), num);
+			frac = progress / 0.3f;
+			indicator.transform.localScale = Vector3.Lerp(Vector3.zero, new Vector3(1, 1, 1), frac);
 			progress += Time.deltaTime;
 			yield return null;
 		}
-		yield return new WaitForSeconds((float)0.3f);
-		num = (float)0;
-		progress = (float)0;
-		while (num < 1)
+		yield return new WaitForSeconds(0.3f);
+		frac = 0;
+		progress = 0;
+		while (frac < 1)
 		{
-			num = progress / 0.3f;
-			float num2 = (float)1 - num;
+			frac = progress / 0.3f;
 			Color color = indicator.renderer.material.color;
-			color.a=(float)num2;
+			color.a=1 - frac;
 			indicator.renderer.material.color = color;
 			progress += Time.deltaTime;
 			yield return null;
 		}
-		UnityEngine.Object.Destroy(gameObject);
-	}
-
-	public virtual void Main()
-	{
+		Destroy(gameObject);
 	}
 }
