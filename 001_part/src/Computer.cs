@@ -1,6 +1,4 @@
-using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -122,7 +120,7 @@ public class Computer : COD_EndLevel {
 	/// </summary>
 	public virtual IEnumerator ScreenPulsate () {
 		Vector3 screenColor = new Vector3(screen.renderer.material.color.r, screen.renderer.material.color.g, screen.renderer.material.color.b);
-		while( 1 == 1 ) {
+		while( true ) {
 			while( screenColor != new Vector3(0.3f, 0.1f, 0.1f) ) {				
 				screenColor = Vector3.MoveTowards( screenColor, new Vector3(0.3f, 0.1f, 0.1f), 1 * Time.deltaTime );
 				screen.renderer.material.color = new Color( screenColor.x, screen.renderer.material.color.g, screen.renderer.material.color.b );

@@ -35,7 +35,7 @@ public class FinalEnd : COD_EndLevel {
 
 		float frameTime = 0;
 		int currentFrame = 0;
-		while( 1 == 1 ) {
+		while( true ) {
 			frameTime += Time.deltaTime;
 			// Advances at six frames per second and wraps after the last frame; idleFrames must
 			// not be empty.
