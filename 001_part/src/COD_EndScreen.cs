@@ -44,8 +44,7 @@ public class COD_EndScreen : MonoBehaviour {
 	//--Publics-----
 
 	public virtual void Hide(){
-		Component[] endElements = null;
-		endElements = transform.GetComponentsInChildren(typeof(COD_FadeScore));
+		Component[] endElements = transform.GetComponentsInChildren(typeof(COD_FadeScore));
 		foreach(COD_FadeScore elem in endElements){
 			elem.Hide();
 		}
@@ -56,7 +55,6 @@ public class COD_EndScreen : MonoBehaviour {
 
 	public virtual IEnumerator ProcessScore(){
 		float bestTime = 10000.00f;
-		bool doFadeIn = true;
 		// Moves the player's progress marker forward only when this level is at or beyond it.
 		int cLevel = PlayerPrefs.GetInt("CurrentLevel");
 		if(Application.loadedLevel >= cLevel){
@@ -110,28 +108,28 @@ public class COD_EndScreen : MonoBehaviour {
 
 		yield return new WaitForSeconds(1.0f);
 		// Earned stars appear fully opaque; missed ones still appear, but at quarter alpha.
-		if(star1Earned == doFadeIn){
+		if(star1Earned){
 			star1.SendMessage("FadeIn",1);
 		}else{
 			star1.SendMessage("FadeIn",0.25f);
 		}
 
 		yield return new WaitForSeconds(0.25f);
-		if(star2Earned == doFadeIn){
+		if(star2Earned){
 			star2.SendMessage("FadeIn",1);
 		}else{
 			star2.SendMessage("FadeIn",0.25f);
 		}
 
 		yield return new WaitForSeconds(0.25f);
-		if(star3Earned == doFadeIn){
+		if(star3Earned){
 			star3.SendMessage("FadeIn",1);
 		}else{
 			star3.SendMessage("FadeIn",0.25f);
 		}
 
 		yield return new WaitForSeconds(0.25f);
-		if(star4Earned == doFadeIn){
+		if(star4Earned){
 			star4.SendMessage("FadeIn",1);
 		}else{
 			star4.SendMessage("FadeIn",0.25f);

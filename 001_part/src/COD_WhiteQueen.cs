@@ -38,8 +38,8 @@ public class COD_WhiteQueen : MonoBehaviour
 		
 		// With no COD_KatMovement in the scene the trigger check never runs and the figure stays
 		// idle.
-		kat = (COD_KatMovement)GameObject.FindObjectOfType(typeof(COD_KatMovement));
-		end = (COD_EndLevel)GameObject.FindObjectOfType(typeof(COD_EndLevel));
+		kat = (COD_KatMovement)FindObjectOfType(typeof(COD_KatMovement));
+		end = (COD_EndLevel)FindObjectOfType(typeof(COD_EndLevel));
 		mat = renderer.material;
 		
 		// No COD_EndLevel means nowhere to walk, so the figure removes itself.
@@ -59,11 +59,11 @@ public class COD_WhiteQueen : MonoBehaviour
 			if(transform.position.x - kat.transform.position.x <0) SetDirection(-1);
 			else SetDirection(1);
 			
-			float k = Vector3.Distance(kat.transform.position,refPoint);
+			float distance = Vector3.Distance(kat.transform.position,refPoint);
 			
 			// Distance is measured from reference, or from the start position, not from where the
 			// figure stands now.
-			if(k < triggerDistance)
+			if(distance < triggerDistance)
 			{
 				// Set before starting the coroutine so it is started only once.
 				triggered = true;

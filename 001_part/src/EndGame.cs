@@ -7,7 +7,7 @@ public class EndGame : MonoBehaviour
 	
 	public void Start()
 	{
-		loadMgr = UnityEngine.Object.FindObjectOfType(typeof(COD_LoadManager)) as COD_LoadManager;
+		loadMgr = FindObjectOfType(typeof(COD_LoadManager)) as COD_LoadManager;
 	}
 	
 	/// <summary>
