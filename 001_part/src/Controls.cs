@@ -1,9 +1,7 @@
 using UnityEngine;
 using System;
-using Boo.Lang.Runtime;
 using System.Collections;
 using System.Collections.Generic;
-using UnityScript.Lang;
 
 [Serializable]
 public class Controls : MonoBehaviour
@@ -28,19 +26,16 @@ public class Controls : MonoBehaviour
     /// visible, and no button takes clicks until the list opens.
     /// </summary>
     public virtual void Start() {
-        float alpha = (float)0.7;
         Color col = renderer.material.color;
-        col.a = alpha;
+        col.a = 0.7f;
         renderer.material.color = col;
         currentPage = 0;
-        int i = 0;
-        for (int _i = pages.Length; i < _i; i++) {
-            (pages[i].button.collider as Collider).enabled = false;
+        for (int i = 0; i < pages.Length; i++) {
+            pages[i].button.collider.enabled = false;
             if (i != currentPage) {
-                float num = 0;
-                Color col2 = (  pages[i].button.renderer as Renderer ).material.color;
-                col2.a = num;
-                (  pages[i].button.renderer as Renderer ).material.color = col2;
+                Color col2 = pages[i].button.renderer.material.color;
+                col2.a = 0;
+                pages[i].button.renderer.material.color = col2;
             }
         }
     }
@@ -52,24 +47,20 @@ public class Controls : MonoBehaviour
     public virtual void Setup() {
         currentPage = 0;
         dropDown = 0;
-        int i = 0;
-        for (int _i = pages.Length; i < _i; i++) {
-            (pages[i].button.collider as Collider).enabled = false;
+        for (int i = 0; i < pages.Length; i++) {
+            pages[i].button.collider.enabled = false;
             if (i != currentPage) {
-                float num = 0;
-                Color col = (  pages[i].button.renderer as Renderer ).material.color;
-                col.a = num;
-                (  pages[i].button.renderer as Renderer ).material.color = col;
+                Color col = pages[i].button.renderer.material.color;
+                col.a = 0;
+                pages[i].button.renderer.material.color = col;
             }
         }
-        float alpha = (float)1;
-        Color col2 = (  pages[currentPage].button.renderer as Renderer ).material.color;
-        col2.a = alpha;
-        (  pages[currentPage].button.renderer as Renderer ).material.color = col2;
-        (dropDownBG.collider as Collider).enabled = true;
-        int num2 = 10;
+        Color col2 = pages[currentPage].button.renderer.material.color;
+        col2.a = 1;
+        pages[currentPage].button.renderer.material.color = col2;
+        dropDownBG.collider.enabled = true;
         Vector3 vector = dropDownBG.localPosition;
-        vector.y = num2;
+        vector.y = 10;
         dropDownBG.localPosition = vector;
         // Rest height of firstButton is 10 + 0.6 * (page - 1) + 1.6 * page, e.g. page 0 gives 9.4,
         // page 1 gives 11.6, page 2 gives 13.8. Back, Next and the closing animation use the same
@@ -78,15 +69,13 @@ public class Controls : MonoBehaviour
         Vector3 vector2 = firstButton.localPosition;
         vector2.y = num3;
         firstButton.localPosition = vector2;
-        indicator1.localPosition = new Vector3((float)(-6),(float)8, indicator1.localPosition.z );
-        indicator2.localPosition = new Vector3((float)6, (float)8, indicator2.localPosition.z);
-        int num7 = 0;
+        indicator1.localPosition = new Vector3(-6, 8, indicator1.localPosition.z );
+        indicator2.localPosition = new Vector3(6, 8, indicator2.localPosition.z);
         Vector3 vector3 = indicator1.localEulerAngles;
-        vector3.z = num7;
+        vector3.z = 0;
         indicator1.localEulerAngles = vector3;
-        int num8 = 0;
         Vector3 vector4 = indicator2.localEulerAngles;
-        vector4.z = num8;
+        vector4.z = 0;
         indicator2.localEulerAngles = vector4;
         // Setup snaps the page strip into place. Only later page changes slide through Update.
         float num9 = (float)currentPage * (Utilities.widthP * (float)-100);
@@ -104,19 +93,16 @@ public class Controls : MonoBehaviour
             Vector3 vector = firstButton.localPosition;
             vector.y = num;
             firstButton.localPosition = vector;
-            float alpha = (float)1;
-            Color col = (  pages[currentPage].button.renderer as Renderer ).material.color;
-            col.a = alpha;
-            (  pages[currentPage].button.renderer as Renderer ).material.color = col;
-            int i = 0;
-            for (int _i = pages.Length; i < _i; i++) {
+            Color col = pages[currentPage].button.renderer.material.color;
+            col.a = 1;
+            pages[currentPage].button.renderer.material.color = col;
+            for (int i = 0; i < pages.Length; i++) {
                 if (i == currentPage) {
                     continue;
                 }
-                float num2 = 0;
-                Color col2 = (  pages[i].button.renderer as Renderer ).material.color;
-                col2.a = num2;
-                (  pages[i].button.renderer as Renderer ).material.color = col2;
+                Color col2 = pages[i].button.renderer.material.color;
+                col2.a = 0;
+                pages[i].button.renderer.material.color = col2;
             }
         }
     }
@@ -129,19 +115,16 @@ public class Controls : MonoBehaviour
             Vector3 vector = firstButton.localPosition;
             vector.y = num;
             firstButton.localPosition = vector;
-            float alpha = (float)1;
-            Color col = (  pages[currentPage].button.renderer as Renderer ).material.color;
-            col.a = alpha;
-            (  pages[currentPage].button.renderer as Renderer ).material.color = col;
-            int i = 0;
-            for (int _i = pages.Length; i < _i; i++) {
+            Color col = pages[currentPage].button.renderer.material.color;
+            col.a = 1;
+            pages[currentPage].button.renderer.material.color = col;
+            for (int i = 0; i < pages.Length; i++) {
                 if (i == currentPage) {
                     continue;
                 }
-                float num2 = 0;
-                Color col2 = (  pages[i].button.renderer as Renderer ).material.color;
-                col2.a = num2;
-                (  pages[i].button.renderer as Renderer ).material.color = col2;
+                Color col2 = pages[i].button.renderer.material.color;
+                col2.a = 0;
+                pages[i].button.renderer.material.color = col2;
             }
         }
     }
@@ -151,12 +134,11 @@ public class Controls : MonoBehaviour
         // closed or already closing.
         if (dropDown != 0 && dropDown != 3) {
             currentPage = targ;
-            int i = 0;
-            for (int _i = pages.Length; i < _i; i++) {
-                (pages[i].button.collider as Collider).enabled = false;
+            for (int i = 0; i < pages.Length; i++) {
+                pages[i].button.collider.enabled = false;
             }
-            (dropDownBG.collider as Collider).enabled = true;
-            StartCoroutine((IEnumerator)DropDown(false));
+            dropDownBG.collider.enabled = true;
+            StartCoroutine(DropDown(false));
         }
     }
 
@@ -196,16 +178,15 @@ public class Controls : MonoBehaviour
         Vector3 kPos4 = default(Vector3);
         if (open) {
             List<Renderer> fadeIn = new List<Renderer>();
-            int i = 0;
-            for (int _i = pages.Length; i < _i; i++) {
+            for (int i = 0; i < pages.Length; i++) {
                 if (i != currentPage) {
-                    fadeIn.Add((pages[i].button.renderer as Renderer));
+                    fadeIn.Add(pages[i].button.renderer);
                 }
             }
             dropDown = 1;
-            (dropDownBG.collider as Collider).enabled = false;
-            float frac = (float)0;
-            float progress = (float)0;
+            dropDownBG.collider.enabled = false;
+            float frac = 0;
+            float progress = 0;
             sPos = dropDownBG.localPosition;
             kPos = new Vector3(sPos.x,(float)-3,sPos.z);
             sPos2 = firstButton.localPosition;
@@ -221,7 +202,7 @@ public class Controls : MonoBehaviour
             // frac is worked out before progress grows, so the first frame draws the start pose.
             // The last pass runs with frac >= 1, so every part ends on its target over about 0.3
             // s.
-            while (!(frac >= (float)1 || dropDown != 1)) {
+            while (!(frac >= 1 || dropDown != 1)) {
                 frac = progress / 0.3f;
                 dropDownBG.localPosition = Vector3.Lerp(sPos,kPos,frac);
                 firstButton.localPosition = Vector3.Lerp(sPos2,kPos2,frac);
@@ -238,72 +219,59 @@ public class Controls : MonoBehaviour
                 vector2.z = num2;
                 indicator2.localEulerAngles = vector2;
                 progress += Utilities.deltaTime;
-                yield return (object)null;
+                yield return null;
             }
             // Button colliders switch on only once the slide has finished. If the opening was
             // interrupted they stay off.
             if (dropDown == 1) {
-                frac = (float)0;
-                progress = (float)0;
-                int j = 0;
-                for (int _j = pages.Length; j < _j; j++) {
-                    (pages[j].button.collider as Collider).enabled = true;
+                frac = 0;
+                progress = 0;
+                for (int j = 0; j < pages.Length; j++) {
+                    pages[j].button.collider.enabled = true;
                 }
             }
-            while (!(frac >= (float)1 || dropDown != 1)) {
+            while (!(frac >= 1 || dropDown != 1)) {
                 frac = progress / 0.3f;
-                IEnumerator enumerator = UnityRuntimeServices.GetEnumerator((object)fadeIn);
-                while (enumerator.MoveNext()) {
-                    object a = enumerator.Current;
-                    Renderer r = (  ((a is Renderer) ? ((object)a) : RuntimeServices.Coerce(a,typeof(Renderer))) as Renderer);
-                    float num3 = frac;
+                foreach (Renderer r in fadeIn) {
                     Color col = r.material.color;
-                    col.a = num3;
+                    col.a = frac;
                     r.material.color = col;
-                    UnityRuntimeServices.Update(enumerator,(object)r);
                 }
                 progress += Utilities.deltaTime;
-                yield return (object)null;
+                yield return null;
             }
             if (dropDown == 1) {
                 dropDown = 2;
             }
         } else {
             List<Renderer> fadeOut = new List<Renderer>();
-            int k = 0;
-            for (int _k = pages.Length; k < _k; k++) {
+            for (int k = 0; k < pages.Length; k++) {
                 if (k != currentPage) {
-                    fadeOut.Add((pages[k].button.renderer as Renderer));
+                    fadeOut.Add(pages[k].button.renderer);
                 }
             }
             // Setting 3 right away ends any opening loop still running.
             dropDown = 3;
-            float num4 = (float)1;
             // The chosen page's button is shown at full alpha at once, while the others fade from
             // 1 to 0.
-            Color col2 = (  pages[currentPage].button.renderer as Renderer ).material.color;
-            col2.a = num4;
-            (  pages[currentPage].button.renderer as Renderer ).material.color = col2;
-            float frac2 = (float)0;
-            float progress2 = (float)0;
-            while (!(frac2 >= (float)1 || dropDown != 3)) {
+            Color col2 = pages[currentPage].button.renderer.material.color;
+            col2.a = 1;
+            pages[currentPage].button.renderer.material.color = col2;
+            float frac2 = 0;
+            float progress2 = 0;
+            while (!(frac2 >= 1 || dropDown != 3)) {
                 frac2 = progress2 / 0.3f;
-                IEnumerator enumerator2 = UnityRuntimeServices.GetEnumerator((object)fadeOut);
-                while (enumerator2.MoveNext()) {
-                    object b = enumerator2.Current;
-                    Renderer r2 = (  ((b is Renderer) ? ((object)b) : RuntimeServices.Coerce(b,typeof(Renderer))) as Renderer);
-                    float num5 = (float)1 - frac2;
-                    Color col3 = r2.material.color;
-                    col3.a = num5;
-                    r2.material.color = col3;
-                    UnityRuntimeServices.Update(enumerator2,(object)r2);
+                foreach (Renderer r in fadeOut) {
+                    Color col3 = r.material.color;
+                    col3.a = 1 - frac2;
+                    r.material.color = col3;
                 }
                 progress2 += Utilities.deltaTime;
-                yield return (object)null;
+                yield return null;
             }
             if (dropDown == 3) {
-                frac2 = (float)0;
-                progress2 = (float)0;
+                frac2 = 0;
+                progress2 = 0;
                 sPos = dropDownBG.localPosition;
                 // These are the same rest values Setup uses, so a closed list always ends in the
                 // same layout as after Setup.
@@ -315,7 +283,7 @@ public class Controls : MonoBehaviour
                 sPos4 = indicator2.localPosition;
                 kPos4 = new Vector3((float)6,(float)8,sPos4.z);
             }
-            while (!(frac2 >= (float)1 || dropDown != 3)) {
+            while (!(frac2 >= 1 || dropDown != 3)) {
                 frac2 = progress2 / 0.3f;
                 dropDownBG.localPosition = Vector3.Lerp(sPos,kPos,frac2);
                 firstButton.localPosition = Vector3.Lerp(sPos2,kPos2,frac2);
@@ -330,14 +298,11 @@ public class Controls : MonoBehaviour
                 vector5.z = num7;
                 indicator2.localEulerAngles = vector5;
                 progress2 += Utilities.deltaTime;
-                yield return (object)null;
+                yield return null;
             }
             if (dropDown == 3) {
                 dropDown = 0;
             }
         }
-    }
-
-    public virtual void Main() {
     }
 }
