@@ -6,7 +6,7 @@ public class COD_Button_Back : MonoBehaviour {
 	private COD_UIMgr pScr;
 	public virtual void  Start (){
 		// The UI manager sits on the grandparent of this button.
-		pScr = ((COD_UIMgr) (object) this.transform.parent.parent.GetComponent(typeof(COD_UIMgr)));
+		pScr = (COD_UIMgr)transform.parent.parent.GetComponent(typeof(COD_UIMgr));
 	}
 	
 	public virtual void  Interact (){

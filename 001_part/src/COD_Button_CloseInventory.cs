@@ -4,7 +4,7 @@ using UnityEngine;
 public class COD_Button_CloseInventory : MonoBehaviour {
 	private COD_UIMgr pScr;
 	public virtual void  Start (){
-		pScr = ((COD_UIMgr) (object) this.transform.parent.parent.GetComponent(typeof(COD_UIMgr)));
+		pScr = (COD_UIMgr)transform.parent.parent.GetComponent(typeof(COD_UIMgr));
 	}
 	
 	public virtual void  Interact (){

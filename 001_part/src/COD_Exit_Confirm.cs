@@ -4,7 +4,7 @@ using UnityEngine;
 public class COD_Exit_Confirm : MonoBehaviour {
 	private COD_ExitGame pScr;
 	public virtual void  Start (){
-		pScr = ((COD_ExitGame) (object) this.transform.parent.GetComponent(typeof(COD_ExitGame)));
+		pScr = (COD_ExitGame)transform.parent.GetComponent(typeof(COD_ExitGame));
 	}
 	
 	public virtual void  Interact (){
