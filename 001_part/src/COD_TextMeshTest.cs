@@ -9,6 +9,4 @@ public class COD_TextMeshTest : MonoBehaviour {
 	}
 	public virtual void Update() {
 	}
-	public virtual void Main() {
-	}
 }

@@ -9,6 +9,4 @@ public class IntMessenger : MonoBehaviour {
 		// Sends message with val to target; a target without that method is ignored.
 		target.SendMessage(message, val, SendMessageOptions.DontRequireReceiver);
 	}
-	public virtual void Main() {
-	}
 }

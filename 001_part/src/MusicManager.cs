@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 [Serializable]
 public class MusicManager : MonoBehaviour {
@@ -56,7 +55,5 @@ public class MusicManager : MonoBehaviour {
 		currentVol = vol;
 		maxVol = vol;
 		AudioListener.volume = maxVol;
-	}
-	public virtual void Main() {
 	}
 }

@@ -8,6 +8,4 @@ public class SimpleMessenger : MonoBehaviour {
 		// Sends message to target with no argument; no receiver is not an error.
 		target.SendMessage(message, SendMessageOptions.DontRequireReceiver);
 	}
-	public virtual void Main() {
-	}
 }
