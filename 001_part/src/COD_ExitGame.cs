@@ -1,17 +1,16 @@
-using UI = UnityEngine;
-using UnityScript.Lang;
+using UnityEngine;
 
 [System.Serializable]
-public class COD_ExitGame : UI.MonoBehaviour {
-	private UI.TextMesh text;
+public class COD_ExitGame : MonoBehaviour {
+	private TextMesh text;
 	public bool exitApp;
 
 	public virtual void  Start (){
-		UI.Color tint = transform.renderer.material.color;
+		Color tint = transform.renderer.material.color;
 		// Makes the dialog backdrop slightly see-through.
 		tint.a = 0.9f;
 		transform.renderer.material.color = tint;
-		text = (this.transform.FindChild("ExitText").GetComponent(typeof(UI.TextMesh)) as UI.TextMesh);
+		text = (this.transform.FindChild("ExitText").GetComponent(typeof(TextMesh)) as TextMesh);
 		if(exitApp)
 			text.text = "Are you sure you want to exit?";
 		else

@@ -1,19 +1,18 @@
-using UI = UnityEngine;
+using UnityEngine;
 using System.Collections;
-using UnityScript.Lang;
 
 [System.Serializable]
-public class VolumeControl : UI.MonoBehaviour {
+public class VolumeControl : MonoBehaviour {
 	
 	public float maxWorld;
 	private float volume;
 	private MusicManager audioPlayer;
-	public UI.Transform pointer;
+	public Transform pointer;
 	
-	public virtual System.Collections.IEnumerator Start (){
-		audioPlayer = ((MusicManager) (object) UI.Object.FindObjectOfType(typeof(MusicManager)));
+	public virtual IEnumerator Start (){
+		audioPlayer = (MusicManager)Object.FindObjectOfType(typeof(MusicManager));
 		// A missing key reads as 0, so the pointer starts at the left.
-		volume = UI.PlayerPrefs.GetFloat("Volume");
+		volume = PlayerPrefs.GetFloat("Volume");
 		// Waits one frame before reading renderer bounds.
 		yield return null;
 		maxWorld = this.renderer.bounds.size.x;
@@ -23,9 +22,8 @@ public class VolumeControl : UI.MonoBehaviour {
 	public virtual void  SetPointer (){
 		// Volume runs 0 to 1, so the pointer sits at that fraction of the bar width.
 		float newPos = maxWorld * volume;
-		var newXPos = System.Convert.ToSingle(newPos);
-		UI.Vector3 pointerPos = pointer.transform.localPosition;
-		pointerPos.x = newXPos;
+		Vector3 pointerPos = pointer.transform.localPosition;
+		pointerPos.x = newPos;
 		pointer.transform.localPosition = pointerPos;
 	}
 	
@@ -38,6 +36,6 @@ public class VolumeControl : UI.MonoBehaviour {
 		volume = vol;
 		SetVolume(volume);
 		// Only this call stores the value; SetVolume alone changes playback.
-		UI.PlayerPrefs.SetFloat("Volume", volume);
+		PlayerPrefs.SetFloat("Volume", volume);
 	}
 }

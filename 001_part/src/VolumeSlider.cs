@@ -11,7 +11,7 @@ public class VolumeSlider : UI.MonoBehaviour {
 	private float frac;
 	
 	public virtual void  Start (){
-		iMgr = ((COD_InputManager) (object) UI.Object.FindObjectOfType(typeof(COD_InputManager)));
+		iMgr = (COD_InputManager)UI.Object.FindObjectOfType(typeof(COD_InputManager));
 	}
 	
 	public virtual void  Interact (){
