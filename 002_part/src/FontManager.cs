@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using System.Linq;
 
 /// <summary>
 /// Tracks which UIText objects draw with each Font, so they can rebuild when that font's texture is
@@ -43,11 +42,11 @@ public class FontManager {
         if (fontDatabase.ContainsKey(f)){
         	// Iterates over a copy because null entries are removed from the real list inside the
         	// loop.
-        	var gabe = new List<UIText>();
-        	foreach (UIText iota in fontDatabase[f]){
-        		gabe.Add(iota);
+        	var copy = new List<UIText>();
+        	foreach (UIText entry in fontDatabase[f]){
+        		copy.Add(entry);
         	}
-            foreach (UIText text in gabe){
+            foreach (UIText text in copy){
                 // This also matches destroyed Unity objects, which are dropped here.
                 if (text != null){
                     text.FontRegenerated();
