@@ -17,16 +17,15 @@ public class UICamera : MonoBehaviour {
 	public float aRat;
 	
 	void Awake(){
-		if (Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.WindowsPlayer){
-			// On the Windows player the DPI comes from testDPI; both sides of this test are the
-			// same value.
+		if (Application.platform == RuntimePlatform.WindowsPlayer){
+			// On the Windows player the DPI comes from testDPI.
 			dpi = Mathf.Clamp(testDPI, 72, 480);
 		}else{
 			dpi = Mathf.Clamp(Screen.dpi, 72, 480);
 		}
 		
-		float sHeight = (float)Screen.height;
-		float sWidth = (float)Screen.width;
+		float sHeight = Screen.height;
+		float sWidth = Screen.width;
 		
 		aRat = sWidth / sHeight;
 		
