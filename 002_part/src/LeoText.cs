@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using System.Xml.Serialization;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -57,11 +56,11 @@ public class LeoText : UIText {
 					newInfo.charHeight = height * (-ci.vert.height / height0);
 					float charWidth = ci.vert.width / -ci.vert.height;
 					newInfo.width = charWidth * newInfo.charHeight;
-					newInfo.toNext = ((float)ci.width / ci.vert.width) * newInfo.width;
+					newInfo.toNext = (ci.width / ci.vert.width) * newInfo.width;
 					newInfo.xOffset = (ci.vert.x / ci.vert.width) * newInfo.width;
 					// The vertical offset is measured from the bottom of '0', in the same
 					// height-relative units.
-					newInfo.charY = -height * (((-ci.vert.y + down0)) / height0);
+					newInfo.charY = -height * ((-ci.vert.y + down0) / height0);
 					
 					Rect charUV = ci.uv;
 					// Flipped glyphs are stored rotated in the atlas, so the UV corners are
@@ -95,9 +94,9 @@ public class LeoText : UIText {
 					newInfo.charHeight = height * (-ci.vert.height / height0);
 					float charWidth = ci.vert.width / -ci.vert.height;
 					newInfo.width = charWidth * newInfo.charHeight;
-					newInfo.toNext = ((float)ci.width / ci.vert.width) * newInfo.width;
+					newInfo.toNext = (ci.width / ci.vert.width) * newInfo.width;
 					newInfo.xOffset = (ci.vert.x / ci.vert.width) * newInfo.width;
-					newInfo.charY = -height * (((-ci.vert.y + down0)) / height0);
+					newInfo.charY = -height * ((-ci.vert.y + down0) / height0);
 					
 					Rect charUV = ci.uv;
 					if (ci.flipped){
@@ -128,15 +127,15 @@ public class LeoText : UIText {
 		if (wrap){
 			Line curLine = new Line();
 			string[] textLines = text.Split('\n');
-			foreach (string word in textLines){
-				string[] chunk = word.Split(' ');
+			foreach (string textLine in textLines){
+				string[] chunk = textLine.Split(' ');
 				float currentX = 0;
 				bool first = true; //first word
 				var createdLine = new List<string>(); //to store the words of the current line
-				foreach (string meow in chunk){
+				foreach (string word in chunk){
 					//calculate the length of the current word
 					float currentWordlength = 0;
-					foreach (char c in meow){ //calculated based on the character widths as a ratio to height
+					foreach (char c in word){ //calculated based on the character widths as a ratio to height
 						if (characters.ContainsKey(c)){
 							// The word length adds height/15 per character to toNext, while
 							// drawing advances by toNext only, so the measured width runs wider
@@ -176,7 +175,7 @@ public class LeoText : UIText {
 						currentX = currentWordlength;
 					}
 			
-					createdLine.Add(meow);//add the word to the new line
+					createdLine.Add(word);//add the word to the new line
 					// A space is half the text height, the same step GenerateLeoLine adds after
 					// each word.
 					currentX += height/2;//one space in between
@@ -254,11 +253,11 @@ public class LeoText : UIText {
 			var textLines = text.Split('\n');
 			float longestLine = 0;
 			line = 0;
-			foreach (string word in textLines){
+			foreach (string textLine in textLines){
 				Line curLine = new Line();
 				var results = new List<string>();
 				float currentLength = 0;
-				string[] chunk = word.Split(' ');
+				string[] chunk = textLine.Split(' ');
 				for (int i = 0; i < chunk.Length; i++){
 					string part = chunk[i];
 					foreach (char c in part){
@@ -364,10 +363,9 @@ public class LeoText : UIText {
 	/// </summary>
 	private IEnumerator GenerateLeoLine(string[] words, float xStart, float yStart){
 		float startPos = xStart;
-		foreach (string meow in words){
-			string s = meow;
-			for (int chars = 0; chars < s.Length; chars++){
-				char c = s[chars];
+		foreach (string word in words){
+			for (int chars = 0; chars < word.Length; chars++){
+				char c = word[chars];
 				if (characters.ContainsKey(c)){
 					CharInfo charInfo = characters[c];
 					// Corners go top-left, bottom-left, top-right, bottom-right, which is the
