@@ -461,10 +461,10 @@ public class UIText : MonoBehaviour
             // line.
             Line currentLine = new Line();
             //split lines up
-            string[] seperateLines = text.Split("\n"[0]);
+            string[] seperateLines = text.Split('\n');
             foreach(string sLine in seperateLines)
             {
-                string[] words = sLine.Split(" "[0]);
+                string[] words = sLine.Split(' ');
                 float length = 0f;
                 bool firstWord = true;
                 List<string> wordList = new List<string>();
@@ -566,16 +566,16 @@ public class UIText : MonoBehaviour
         }
         else
         {
-            string[] seperateLines = text.Split("\n"[0]);
+            string[] seperateLines = text.Split('\n');
             float maxLength = 0;
             line = 0;
             foreach(string sLine in seperateLines)
             {
                 Line l = new Line();
                 List<string> wordList = new List<string>();
-                float l1 = 0f;
+                float lineLength = 0f;
                
-                string[] words = sLine.Split(" "[0]);
+                string[] words = sLine.Split(' ');
                 for(var i = 0; i < words.Length; i++)
                 {
                     string word  = words[i];
@@ -583,7 +583,7 @@ public class UIText : MonoBehaviour
                     {
                         if(characters.ContainsKey(c1))
                         {
-                            l1 += characters[c1].toNext;
+                            lineLength += characters[c1].toNext;
                         }
                     }
                     wordList.Add(words[i]);
@@ -591,15 +591,15 @@ public class UIText : MonoBehaviour
                     {
                         // No space allowance after the last word, so the measured length is the
                         // visible width.
-                        l1 += height/2f;
+                        lineLength += height/2f;
                     }
                 }
-                if(l1 > maxLength)
+                if(lineLength > maxLength)
                 {
-                    maxLength = l1;
+                    maxLength = lineLength;
                 }
                 l.words = wordList.ToArray();
-                l.length = l1;
+                l.length = lineLength;
                 l.yStart = line * lineGap;
                 lines.Add(l);
                 line++;
