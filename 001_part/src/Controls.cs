@@ -59,29 +59,27 @@ public class Controls : MonoBehaviour
         col2.a = 1;
         pages[currentPage].button.renderer.material.color = col2;
         dropDownBG.collider.enabled = true;
-        Vector3 vector = dropDownBG.localPosition;
-        vector.y = 10;
-        dropDownBG.localPosition = vector;
+        Vector3 bgPos = dropDownBG.localPosition;
+        bgPos.y = 10;
+        dropDownBG.localPosition = bgPos;
         // Rest height of firstButton is 10 + 0.6 * (page - 1) + 1.6 * page, e.g. page 0 gives 9.4,
         // page 1 gives 11.6, page 2 gives 13.8. Back, Next and the closing animation use the same
         // formula and must stay in step with it.
-        float num3 = (float)10 + (float)20 * (float)(0.03 * (currentPage - 1)) + (float)20 * (float)(0.08 * currentPage);
-        Vector3 vector2 = firstButton.localPosition;
-        vector2.y = num3;
-        firstButton.localPosition = vector2;
+        Vector3 buttonPos = firstButton.localPosition;
+        buttonPos.y = 10 + 20 * (float)(0.03 * (currentPage - 1)) + 20 * (float)(0.08 * currentPage);
+        firstButton.localPosition = buttonPos;
         indicator1.localPosition = new Vector3(-6, 8, indicator1.localPosition.z );
         indicator2.localPosition = new Vector3(6, 8, indicator2.localPosition.z);
-        Vector3 vector3 = indicator1.localEulerAngles;
-        vector3.z = 0;
-        indicator1.localEulerAngles = vector3;
-        Vector3 vector4 = indicator2.localEulerAngles;
-        vector4.z = 0;
-        indicator2.localEulerAngles = vector4;
+        Vector3 angles1 = indicator1.localEulerAngles;
+        angles1.z = 0;
+        indicator1.localEulerAngles = angles1;
+        Vector3 angles2 = indicator2.localEulerAngles;
+        angles2.z = 0;
+        indicator2.localEulerAngles = angles2;
         // Setup snaps the page strip into place. Only later page changes slide through Update.
-        float num9 = (float)currentPage * (Utilities.widthP * (float)-100);
-        Vector3 vector5 = page.localPosition;
-        vector5.x = num9;
-        page.localPosition = vector5;
+        Vector3 pagePos = page.localPosition;
+        pagePos.x = currentPage * (Utilities.widthP * -100);
+        page.localPosition = pagePos;
     }
 
     public virtual void Back() {
@@ -89,10 +87,9 @@ public class Controls : MonoBehaviour
         // page.
         if (dropDown == 0 && currentPage > 0) {
             currentPage--;
-            float num = (float)10 + (float)20 * (float)(0.03 * (currentPage - 1)) + (float)20 * (float)(0.08 * currentPage);
-            Vector3 vector = firstButton.localPosition;
-            vector.y = num;
-            firstButton.localPosition = vector;
+            Vector3 buttonPos = firstButton.localPosition;
+            buttonPos.y = 10 + 20 * (float)(0.03 * (currentPage - 1)) + 20 * (float)(0.08 * currentPage);
+            firstButton.localPosition = buttonPos;
             Color col = pages[currentPage].button.renderer.material.color;
             col.a = 1;
             pages[currentPage].button.renderer.material.color = col;
@@ -111,10 +108,9 @@ public class Controls : MonoBehaviour
         // Stops at the last page. With an empty pages array the check fails, so nothing runs.
         if (dropDown == 0 && currentPage < pages.Length - 1) {
             currentPage++;
-            float num = (float)10 + (float)20 * (float)(0.03 * (currentPage - 1)) + (float)20 * (float)(0.08 * currentPage);
-            Vector3 vector = firstButton.localPosition;
-            vector.y = num;
-            firstButton.localPosition = vector;
+            Vector3 buttonPos = firstButton.localPosition;
+            buttonPos.y = 10 + 20 * (float)(0.03 * (currentPage - 1)) + 20 * (float)(0.08 * currentPage);
+            firstButton.localPosition = buttonPos;
             Color col = pages[currentPage].button.renderer.material.color;
             col.a = 1;
             pages[currentPage].button.renderer.material.color = col;
@@ -146,14 +142,14 @@ public class Controls : MonoBehaviour
         // Speed is four times the remaining distance, at least 50, then doubled. A 200-unit gap
         // moves at 1600 units/s and slows near the end, while the floor makes sure it still
         // arrives.
-        float num = Mathf.Abs(page.localPosition.x - (float)currentPage * (Utilities.widthP * (float)-100)) * (float)4;
-        num = Mathf.Clamp(num,(float)50, float.PositiveInfinity);
+        float speed = Mathf.Abs(page.localPosition.x - currentPage * (Utilities.widthP * -100)) * 4;
+        speed = Mathf.Clamp(speed,50, float.PositiveInfinity);
         // The page target is currentPage * widthP * -100, so each page sits one scaled width to
         // the left of the previous one.
-        float x = Mathf.MoveTowards(page.localPosition.x, (float)currentPage * (Utilities.widthP * (float)-100),num * 2 * Utilities.deltaTime);
-        Vector3 vector = page.localPosition;
-        vector.x = x;
-        page.localPosition = vector;
+        float x = Mathf.MoveTowards(page.localPosition.x, currentPage * (Utilities.widthP * -100),speed * 2 * Utilities.deltaTime);
+        Vector3 pagePos = page.localPosition;
+        pagePos.x = x;
+        page.localPosition = pagePos;
     }
 
     public virtual void Close() {
@@ -188,17 +184,17 @@ public class Controls : MonoBehaviour
             float frac = 0;
             float progress = 0;
             sPos = dropDownBG.localPosition;
-            kPos = new Vector3(sPos.x,(float)-3,sPos.z);
+            kPos = new Vector3(sPos.x,-3,sPos.z);
             sPos2 = firstButton.localPosition;
             // 9.4 equals the firstButton rest height for page 0, so opening moves the list so that
             // the first page's slot sits where the selected button stays.
-            kPos2 = new Vector3(sPos2.x,(float)9.4,sPos2.z);
+            kPos2 = new Vector3(sPos2.x,9.4f,sPos2.z);
             sPos3 = indicator1.localPosition;
             // The target y is 8.7 - 2.2 * currentPage, e.g. page 1 gives 6.5, page 2 gives 4.3.
             // This lines the arrows up with the current page's button.
-            kPos3 = new Vector3(sPos3.x+pages[currentPage].indicatorOffset, (float)8.7 - (float)20 * (float)(0.03 * currentPage) - (float)20*(float)(0.08 * currentPage), sPos3.z);
+            kPos3 = new Vector3(sPos3.x+pages[currentPage].indicatorOffset, 8.7f - 20 * (float)(0.03 * currentPage) - 20 * (float)(0.08 * currentPage), sPos3.z);
             sPos4 = indicator2.localPosition;
-            kPos4 = new Vector3(sPos4.x - pages[currentPage].indicatorOffset, (float)8.7 - (float)20 * (float)(0.03 * currentPage) - (float)20 * (float)(0.08 * currentPage), sPos4.z);
+            kPos4 = new Vector3(sPos4.x - pages[currentPage].indicatorOffset, 8.7f - 20 * (float)(0.03 * currentPage) - 20 * (float)(0.08 * currentPage), sPos4.z);
             // frac is worked out before progress grows, so the first frame draws the start pose.
             // The last pass runs with frac >= 1, so every part ends on its target over about 0.3
             // s.
@@ -210,14 +206,12 @@ public class Controls : MonoBehaviour
                 indicator2.localPosition = Vector3.Lerp(sPos4,kPos4,frac);
                 // LerpAngle takes the shortest way round, so 0 to 270 turns indicator2 by -90
                 // degrees, mirroring indicator1's +90.
-                float num = Mathf.LerpAngle((float)0,(float)90,frac);
-                Vector3 vector = indicator1.localEulerAngles;
-                vector.z = num;
-                indicator1.localEulerAngles = vector;
-                float num2 = Mathf.LerpAngle((float)0,(float)270,frac);
-                Vector3 vector2 = indicator2.localEulerAngles;
-                vector2.z = num2;
-                indicator2.localEulerAngles = vector2;
+                Vector3 angles1 = indicator1.localEulerAngles;
+                angles1.z = Mathf.LerpAngle(0,90,frac);
+                indicator1.localEulerAngles = angles1;
+                Vector3 angles2 = indicator2.localEulerAngles;
+                angles2.z = Mathf.LerpAngle(0,270,frac);
+                indicator2.localEulerAngles = angles2;
                 progress += Utilities.deltaTime;
                 yield return null;
             }
@@ -275,13 +269,13 @@ public class Controls : MonoBehaviour
                 sPos = dropDownBG.localPosition;
                 // These are the same rest values Setup uses, so a closed list always ends in the
                 // same layout as after Setup.
-                kPos = new Vector3(sPos.x,(float)10,sPos.z);
+                kPos = new Vector3(sPos.x,10,sPos.z);
                 sPos2 = firstButton.localPosition;
-                kPos2 = new Vector3(sPos2.x,(float)10 + (float)20 * (float)(0.03 * (currentPage - 1)) + (float)20 * (float)(0.08 * currentPage),sPos2.z);
+                kPos2 = new Vector3(sPos2.x,10 + 20 * (float)(0.03 * (currentPage - 1)) + 20 * (float)(0.08 * currentPage),sPos2.z);
                 sPos3 = indicator1.localPosition;
-                kPos3 = new Vector3(-6,(float)8,sPos3.z);
+                kPos3 = new Vector3(-6,8,sPos3.z);
                 sPos4 = indicator2.localPosition;
-                kPos4 = new Vector3((float)6,(float)8,sPos4.z);
+                kPos4 = new Vector3(6,8,sPos4.z);
             }
             while (!(frac2 >= 1 || dropDown != 3)) {
                 frac2 = progress2 / 0.3f;
@@ -289,14 +283,12 @@ public class Controls : MonoBehaviour
                 firstButton.localPosition = Vector3.Lerp(sPos2,kPos2,frac2);
                 indicator1.localPosition = Vector3.Lerp(sPos3,kPos3,frac2);
                 indicator2.localPosition = Vector3.Lerp(sPos4,kPos4,frac2);
-                float num6 = Mathf.LerpAngle((float)90,(float)0,frac2);
-                Vector3 vector4 = indicator1.localEulerAngles;
-                vector4.z = num6;
-                indicator1.localEulerAngles = vector4;
-                float num7 = Mathf.LerpAngle((float)270,(float)0,frac2);
-                Vector3 vector5 = indicator2.localEulerAngles;
-                vector5.z = num7;
-                indicator2.localEulerAngles = vector5;
+                Vector3 angles1 = indicator1.localEulerAngles;
+                angles1.z = Mathf.LerpAngle(90,0,frac2);
+                indicator1.localEulerAngles = angles1;
+                Vector3 angles2 = indicator2.localEulerAngles;
+                angles2.z = Mathf.LerpAngle(270,0,frac2);
+                indicator2.localEulerAngles = angles2;
                 progress2 += Utilities.deltaTime;
                 yield return null;
             }
