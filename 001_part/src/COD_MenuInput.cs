@@ -31,7 +31,7 @@ public class COD_MenuInput : MonoBehaviour
 		var h = Screen.height;
 		// Pixels per world unit for an orthographic camera. A screen height of 600 with
 		// orthographicSize 5 gives 60.
-		ppu = ((float)h)/((float)(camera.orthographicSize*2));
+		ppu = h/(camera.orthographicSize*2);
 	}
 	
 	public void Update()

@@ -1,8 +1,8 @@
-using UI = UnityEngine;
+using UnityEngine;
 using System.Collections;
 
 [System.Serializable]
-public class VolumeSlider : UI.MonoBehaviour {
+public class VolumeSlider : MonoBehaviour {
 	
 	public VolumeControl volControl;
 	
@@ -11,7 +11,7 @@ public class VolumeSlider : UI.MonoBehaviour {
 	private float frac;
 	
 	public virtual void  Start (){
-		iMgr = (COD_InputManager)UI.Object.FindObjectOfType(typeof(COD_InputManager));
+		iMgr = (COD_InputManager)FindObjectOfType(typeof(COD_InputManager));
 	}
 	
 	public virtual void  Interact (){
@@ -24,15 +24,15 @@ public class VolumeSlider : UI.MonoBehaviour {
 		down = false;
 	}
 	
-	public virtual System.Collections.IEnumerator Slide (){
+	public virtual IEnumerator Slide (){
 		while (down) {
-			UI.Vector3 sliderPos = transform.localPosition;
+			Vector3 sliderPos = transform.localPosition;
 			// Subtracts input motion each frame, so drag direction is reversed relative to it.
 			sliderPos.x = transform.localPosition.x - iMgr.nDP.x;
 			transform.localPosition = sliderPos;
 			sliderPos = transform.localPosition;
 			// Clamping keeps the fraction between 0 and 1.
-			sliderPos.x = UI.Mathf.Clamp(transform.localPosition.x, 0, volControl.maxWorld);
+			sliderPos.x = Mathf.Clamp(transform.localPosition.x, 0, volControl.maxWorld);
 			transform.localPosition = sliderPos;
 			frac = transform.localPosition.x / volControl.maxWorld;
 			volControl.SetVolume(frac);

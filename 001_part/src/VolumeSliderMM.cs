@@ -11,7 +11,7 @@ public class VolumeSliderMM : MonoBehaviour
 	
 	public void Start()
 	{
-		iMgr = (COD_MenuInput)UnityEngine.Object.FindObjectOfType(typeof(COD_MenuInput));
+		iMgr = (COD_MenuInput)FindObjectOfType(typeof(COD_MenuInput));
 	}
 	
 	public void Interact()
