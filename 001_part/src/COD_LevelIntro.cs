@@ -57,7 +57,7 @@ public class COD_LevelIntro : MonoBehaviour
 	public Transform speechbox;
 	public KatText speechBoxText;
 	
-	private Renderer[] schildren; 
+	private Renderer[] speechboxRenderers; 
 	
 	public void Awake()
 	{
@@ -73,7 +73,7 @@ public class COD_LevelIntro : MonoBehaviour
 	/// </summary>
 	public IEnumerator Start()
 	{
-		schildren = speechbox.GetComponentsInChildren<Renderer>();
+		speechboxRenderers = speechbox.GetComponentsInChildren<Renderer>();
 		yield return null;
 		currentPage  = 0;
 		if(dialogue.Length > 0)
@@ -119,9 +119,9 @@ public class COD_LevelIntro : MonoBehaviour
 		// page has text.
 		if(newDialogue.monitorText.Length < 1)
 		{
-			for(int i = 0; i < schildren.Length; i++)
+			for(int i = 0; i < speechboxRenderers.Length; i++)
 			{
-				schildren[i].renderer.enabled = false;
+				speechboxRenderers[i].renderer.enabled = false;
 			}
 		}
 		
@@ -180,9 +180,9 @@ public class COD_LevelIntro : MonoBehaviour
 		{
 			speechbox.gameObject.SetActive(true);
 			speechBoxText.ChangeText(newDialogue.monitorText);
-			for(int i = 0; i < schildren.Length; i++)
+			for(int i = 0; i < speechboxRenderers.Length; i++)
 			{
-				schildren[i].renderer.enabled = true;
+				speechboxRenderers[i].renderer.enabled = true;
 			}
 			// The 0.65 second pause before Leo speaks is skipped once after paging back, then
 			// skipDelays is reset at the end.
